@@ -1,0 +1,601 @@
+using System;
+using System.ComponentModel;
+using HalconDotNet;
+
+namespace VisionWindow
+{
+	internal partial class Writestring
+	{
+		public static void dump_image_output(HObject ho_BackgroundImage, HTuple hv_WindowHandleBuffer,
+												HTuple hv_Scene3D, HTuple hv_AlphaOrig, HTuple hv_ObjectModel3DID,
+												HTuple hv_GenParamName, HTuple hv_GenParamValue, HTuple hv_CamParam,
+												HTuple hv_Poses, HTuple hv_ColorImage, HTuple hv_Title, HTuple hv_Information,
+												HTuple hv_Labels, HTuple hv_VisualizeTrackball, HTuple hv_DisplayContinueButton,
+												HTuple hv_TrackballCenterRow, HTuple hv_TrackballCenterCol,
+												HTuple hv_TrackballRadiusPixel, HTuple hv_SelectedObject, HTuple hv_VisualizeRotationCenter,
+												HTuple hv_RotationCenter)
+		{
+			// Local iconic variables 
+
+			HObject ho_ContoursEllipse, ho_ContoursCross, ho_ModelContours;
+
+			// Local control variables 
+
+			HTuple hv_SceneInstanceIndex = new HTuple();
+			HTuple hv_Exception = new HTuple(), hv_RotationCenter_COPY_INP_TMP = hv_RotationCenter.Clone();
+			HTuple hv_I = new HTuple();
+			HTuple hv_GenParamNameWithColor = new HTuple(), hv_GenParamValueWithColor = new HTuple();
+			HTuple hv_CenterOfMass = new HTuple();
+			HTuple hv_Hommat3d = new HTuple(), hv_CenterOfMassTransformed = new HTuple();
+			HTuple hv_X = new HTuple(), hv_Y = new HTuple(), hv_Z = new HTuple();
+			HTuple hv_Row = new HTuple(), hv_Column = new HTuple();
+			HTuple hv_LabelsRows = new HTuple(), hv_LabelWidths = new HTuple();
+			HTuple hv_LabelHeights = new HTuple(), hv_Kth = new HTuple();
+			HTuple hv_LabelLines = new HTuple(), hv_Ascent = new HTuple();
+			HTuple hv_Descent = new HTuple(), hv_LineWidth = new HTuple();
+			HTuple hv_LineHeight = new HTuple();
+			HTuple hv_RowCrossCenter = new HTuple(), hv_ColumnCrossCenter = new HTuple();
+			HTuple hv_ColorBefore = new HTuple(), hv_AngleCross = new HTuple();
+			// Initialize local and output iconic variables 
+			HOperatorSet.GenEmptyObj(out ho_ContoursEllipse);
+			HOperatorSet.GenEmptyObj(out ho_ContoursCross);
+			HOperatorSet.GenEmptyObj(out ho_ModelContours);
+			try
+			{
+				//This procedure displays the current visualization in the buffer window.
+				//
+				//The current content of the buffer window is cleared first, and
+				//the image Background is displayed as gray value image or color image.
+				//Furthermore the parameter 'Title' is visualized at the top of the window.
+				//
+				//************************************
+				//** Preparation of the visualization:
+				//************************************
+				//Clear the buffer window if it was not cleared before:
+				HOperatorSet.ClearWindow(hv_WindowHandleBuffer);
+				//Visualize gray value image 'BackgroundImage':
+				if ((int)(hv_ColorImage) != 0)
+				{
+					// ColorImage chooses between color and gray value display of the background.
+					HOperatorSet.DispColor(ho_BackgroundImage, hv_WindowHandleBuffer);
+				}
+				else
+				{
+					HOperatorSet.DispImage(ho_BackgroundImage, hv_WindowHandleBuffer);
+				}
+				//If all objects are selected, the 3D scene is displayed as it is;
+				//otherwise, the deselected scene instances are displayed with a
+				//reduced alpha value.
+				if ((int)(new HTuple(((hv_SelectedObject.TupleSum())).TupleEqual(new HTuple(hv_SelectedObject.TupleLength()
+					)))) != 0)
+				{
+					//
+					if ((int)(new HTuple(((ExpGetGlobalVar_gUsesOpenGL()).TupleEqual((HTuple)"true")
+						))) != 0)
+					{
+						try
+						{
+							//** We should try to visualize the scene as 3D screenshot:
+							//It shows the behavior of objects in 3D, but there can be problems on
+							//some systems if OpenGL is not installed correctly.
+							HOperatorSet.DisplayScene3d(hv_WindowHandleBuffer, hv_Scene3D, 0);
+							//Exception handling:
+						}
+						catch (HalconException HDevExpDefaultException1)
+						{
+							HDevExpDefaultException1.ToHTuple(out hv_Exception);
+							//If the visualization with OpenGL fails, OpenGL is deactivated:
+							if ((int)((new HTuple(((hv_Exception.TupleSelect(0))).TupleEqual(5185))).TupleOr(
+								new HTuple(((hv_Exception.TupleSelect(0))).TupleEqual(5188)))).TupleOr(new HTuple(((hv_Exception.TupleSelect(0))).TupleEqual(
+								5187))) != 0)
+							{
+								// Error codes 5185, 5187 and 5188 switch the global OpenGL flag to
+								// "false" for all later calls, so the check right after this try
+								// draws the same frame without OpenGL; any other code is rethrown.
+								ExpSetGlobalVar_gUsesOpenGL((HTuple)"false");
+							}
+							else
+							{
+								//Some other exception was thrown; visualization not possible
+								throw new HalconException(hv_Exception);
+							}
+						}
+					}
+					//Deactivated OpenGL/Alternative visualization of Scene3D:
+					if ((int)(new HTuple(((ExpGetGlobalVar_gUsesOpenGL()).TupleEqual((HTuple)"false")
+						))) != 0)
+					{
+						ho_ModelContours.Dispose();
+						disp_object_model_no_opengl(out ho_ModelContours, hv_ObjectModel3DID, hv_GenParamName,
+							hv_GenParamValue, hv_WindowHandleBuffer, hv_CamParam, hv_Poses);
+					}
+				}
+				else
+				{
+					//Set the alpha value of the deselected scene instances
+					//in order to set the selected instances more visible in the window.
+					HTuple end_val49 = (new HTuple(hv_AlphaOrig.TupleLength())) - 1;
+					HTuple step_val49 = 1;
+					for (hv_SceneInstanceIndex = 0; hv_SceneInstanceIndex.Continue(end_val49, step_val49); hv_SceneInstanceIndex = hv_SceneInstanceIndex.TupleAdd(step_val49))
+					{
+						if ((int)(new HTuple(((hv_SelectedObject.TupleSelect(hv_SceneInstanceIndex))).TupleEqual(
+							1))) != 0)
+						{
+							using (new HDevDisposeHelper())
+							{
+								{
+									HTuple ExpTmpLocalVar_Scene3D = hv_Scene3D;
+									HTuple ExpTmpLocalVar_SceneInstanceIndex = hv_SceneInstanceIndex;
+									HOperatorSet.SetScene3dInstanceParam(ExpTmpLocalVar_Scene3D, ExpTmpLocalVar_SceneInstanceIndex,
+												"alpha", hv_AlphaOrig.TupleSelect(hv_SceneInstanceIndex));
+								}
+							}
+						}
+						else
+						{
+							//
+							HOperatorSet.SetScene3dInstanceParam(hv_Scene3D, hv_SceneInstanceIndex,
+								"alpha", ExpGetGlobalVar_gAlphaDeselected());
+						}
+					}
+					//
+					try
+					{
+						//.. throw an exception to do the visualization without OpenGL
+						if ((int)(new HTuple(((ExpGetGlobalVar_gUsesOpenGL()).TupleEqual((HTuple)"false")
+							))) != 0)
+						{
+							// An empty exception is thrown on purpose when OpenGL is off, so the
+							// catch block below draws the scene with disp_object_model_no_opengl
+							// instead of DisplayScene3d.
+							throw new HalconException(new HTuple());
+						}
+						HOperatorSet.DisplayScene3d(hv_WindowHandleBuffer, hv_Scene3D, 0);
+						//Exception handling:
+					}
+					catch (HalconException HDevExpDefaultException1)
+					{
+						HDevExpDefaultException1.ToHTuple(out hv_Exception);
+						//Without OpenGL, the deselected objects are displayed in gray.
+						hv_I.Dispose();
+						using (new HDevDisposeHelper())
+						{
+							hv_I = hv_SelectedObject.TupleFind(0);
+						}
+						// TupleFind returns -1 when SelectedObject has no 0; then both color
+						// tuples keep their earlier (initially empty) values and no object is
+						// grayed.
+						if ((int)(new HTuple(hv_I.TupleNotEqual(-1))) != 0)
+						{
+							hv_GenParamNameWithColor.Dispose();
+							using (new HDevDisposeHelper())
+							{
+								hv_GenParamNameWithColor = "color_" + hv_I;
+							}
+							hv_GenParamValueWithColor.Dispose();
+							using (new HDevDisposeHelper())
+							{
+								hv_GenParamValueWithColor = HTuple.TupleGenConst(new HTuple(hv_GenParamNameWithColor.TupleLength()),
+									"gray");
+							}
+						}
+						//
+						using (new HDevDisposeHelper())
+						{
+							ho_ModelContours.Dispose();
+							disp_object_model_no_opengl(out ho_ModelContours, hv_ObjectModel3DID, (hv_GenParamName.TupleConcat(
+								hv_GenParamNameWithColor)), (hv_GenParamValue.TupleConcat(hv_GenParamValueWithColor)), hv_WindowHandleBuffer,
+								hv_CamParam, hv_Poses);
+						}
+					}
+					//
+					//After the possible visualization without OpenGL ...
+					//restore the stored alpha values of the scene instances:
+					HTuple end_val74 = (new HTuple(hv_AlphaOrig.TupleLength())) - 1;
+					HTuple step_val74 = 1;
+					for (hv_SceneInstanceIndex = 0; hv_SceneInstanceIndex.Continue(end_val74, step_val74); hv_SceneInstanceIndex = hv_SceneInstanceIndex.TupleAdd(step_val74))
+					{
+						using (new HDevDisposeHelper())
+						{
+							HOperatorSet.SetScene3dInstanceParam(hv_Scene3D, hv_SceneInstanceIndex,
+								"alpha", hv_AlphaOrig.TupleSelect(hv_SceneInstanceIndex));
+						}
+					}
+				}
+				//
+				//
+				//Visualize labels at the 3D positions of object models
+				if ((int)(new HTuple(hv_Labels.TupleNotEqual(0))) != 0)
+				{
+					using (new HDevDisposeHelper())
+					{
+						HOperatorSet.SetColor(hv_WindowHandleBuffer, ExpGetGlobalVar_gLabelsDecor().TupleSelect(
+							0));
+					}
+					HTuple end_val89 = (new HTuple(hv_ObjectModel3DID.TupleLength())) - 1;
+					HTuple step_val89 = 1;
+					for (hv_I = 0; hv_I.Continue(end_val89, step_val89); hv_I = hv_I.TupleAdd(step_val89))
+					{
+						hv_CenterOfMass.Dispose();
+						using (new HDevDisposeHelper())
+						{
+							hv_CenterOfMass = hv_Poses.TupleSelectRange(hv_I * 7, (hv_I * 7) + 6);
+						}
+						hv_Hommat3d.Dispose();
+						HOperatorSet.PoseToHomMat3d(hv_CenterOfMass, out hv_Hommat3d);
+						hv_X.Dispose(); hv_Y.Dispose(); hv_Z.Dispose();
+						try
+						{
+							hv_CenterOfMassTransformed.Dispose();
+							using (new HDevDisposeHelper())
+							{
+								// The model center is taken in model coordinates and moved by the
+								// object's pose before it is projected into the image.
+								HOperatorSet.GetObjectModel3dParams(hv_ObjectModel3DID.TupleSelect(hv_I),
+									"center", out hv_CenterOfMassTransformed);
+							}
+							hv_X.Dispose(); hv_Y.Dispose(); hv_Z.Dispose();
+							using (new HDevDisposeHelper())
+							{
+								HOperatorSet.AffineTransPoint3d(hv_Hommat3d, hv_CenterOfMassTransformed.TupleSelect(
+									0), hv_CenterOfMassTransformed.TupleSelect(1), hv_CenterOfMassTransformed.TupleSelect(
+									2), out hv_X, out hv_Y, out hv_Z);
+							}
+							hv_Row.Dispose(); hv_Column.Dispose();
+							HOperatorSet.Project3dPoint(hv_X, hv_Y, hv_Z, hv_CamParam, out hv_Row,
+								out hv_Column);
+							//
+							hv_LabelsRows.Dispose();
+							using (new HDevDisposeHelper())
+							{
+								hv_LabelsRows = hv_Labels.TupleSelect(hv_I);
+							}
+							// An empty string in Labels leaves that object without a label.
+							if ((int)(new HTuple(hv_LabelsRows.TupleNotEqual(""))) != 0)
+							{
+								hv_LabelLines.Dispose();
+								// Multi-line labels are split at "\n"; the block height is the sum
+								// of the line heights and its width the widest line, so the text
+								// can be centered on the projected point.
+								HOperatorSet.TupleSplit(hv_LabelsRows, "\n", out hv_LabelLines);
+								using (new HDevDisposeHelper())
+								{
+									hv_Ascent.Dispose(); hv_Descent.Dispose(); hv_LabelWidths.Dispose();
+										hv_LabelHeights.Dispose();
+									HOperatorSet.GetStringExtents(hv_WindowHandleBuffer, hv_LabelLines.TupleSelect(
+										0), out hv_Ascent, out hv_Descent, out hv_LabelWidths, out hv_LabelHeights);
+								}
+								HTuple end_val119 = (new HTuple(hv_LabelLines.TupleLength())) - 1;
+								HTuple step_val119 = 1;
+								// Counting starts at 1 because line 0 was measured above to seed
+								// the width and height.
+								for (hv_Kth = 1; hv_Kth.Continue(end_val119, step_val119); hv_Kth = hv_Kth.TupleAdd(step_val119))
+								{
+									using (new HDevDisposeHelper())
+									{
+										hv_Ascent.Dispose(); hv_Descent.Dispose(); hv_LineWidth.Dispose();
+											hv_LineHeight.Dispose();
+										HOperatorSet.GetStringExtents(hv_WindowHandleBuffer, hv_LabelLines.TupleSelect(
+											hv_Kth), out hv_Ascent, out hv_Descent, out hv_LineWidth, out hv_LineHeight);
+									}
+									using (new HDevDisposeHelper())
+									{
+										HTuple ExpTmpOutVar_0;
+										HOperatorSet.TupleAdd(hv_LabelHeights, hv_LineHeight, out ExpTmpOutVar_0);
+										{
+											HTuple ExpTmpLocalVar_LabelHeights = ExpTmpOutVar_0;
+											hv_LabelHeights.Dispose();
+											hv_LabelHeights = ExpTmpLocalVar_LabelHeights;
+										}
+									}
+									using (new HDevDisposeHelper())
+									{
+										HTuple ExpTmpOutVar_0;
+										HOperatorSet.TupleMax2(hv_LabelWidths, hv_LineWidth, out ExpTmpOutVar_0);
+										{
+											HTuple ExpTmpLocalVar_LabelWidths = ExpTmpOutVar_0;
+											hv_LabelWidths.Dispose();
+											hv_LabelWidths = ExpTmpLocalVar_LabelWidths;
+										}
+									}
+								}
+								using (new HDevDisposeHelper())
+								{
+									// The label is centered on the projected center, e.g. Row 200
+									// with height 40 gives top row 180, then moved by the global
+									// display offset.
+									disp_message(hv_WindowHandleBuffer, hv_LabelsRows, "window", hv_Row - (hv_LabelHeights / 2)+ExpGetGlobalVar_gDispObjOffset().TupleSelect(0), hv_Column - (hv_LabelWidths / 2)+ExpGetGlobalVar_gDispObjOffset().TupleSelect(1),
+										new HTuple(), ExpGetGlobalVar_gLabelsDecor().TupleSelect(1));
+								}
+							}
+							//Exception handling:
+						}
+						catch (HalconException HDevExpDefaultException1)
+						{
+							// The exception is swallowed so that one object whose center cannot be
+							// found does not stop the labeling of the others.
+							HDevExpDefaultException1.ToHTuple(out hv_Exception);
+							//Objects whose center cannot be determined are not labeled.
+						}
+					}
+				}
+				//Visualize trackball
+				if ((int)hv_VisualizeTrackball != 0)
+				{
+					HOperatorSet.SetLineWidth(hv_WindowHandleBuffer, 1);
+					ho_ContoursEllipse.Dispose();
+					HOperatorSet.GenEllipseContourXld(out ho_ContoursEllipse, hv_TrackballCenterRow,
+						hv_TrackballCenterCol, 0, hv_TrackballRadiusPixel, hv_TrackballRadiusPixel,
+						0, 6.28318, "positive", 1.5);
+					HOperatorSet.SetColor(hv_WindowHandleBuffer, "dim gray");
+					HOperatorSet.DispXld(ho_ContoursEllipse, hv_WindowHandleBuffer);
+				}
+				//
+				//Visualize rotation center.
+				if ((int)(((new HTuple(hv_VisualizeRotationCenter.TupleNotEqual(0))).TupleAnd(
+					new HTuple(((new HTuple(hv_RotationCenter_COPY_INP_TMP.TupleLength()))).TupleEqual(
+					3))))) != 0)
+				{
+					//
+					if ((int)(new HTuple(((hv_RotationCenter_COPY_INP_TMP.TupleSelect(2))).TupleLess(
+						1e-10))) != 0)
+					{
+						if ((object)(hv_RotationCenter_COPY_INP_TMP) == null)
+							hv_RotationCenter_COPY_INP_TMP = new HTuple();
+						// A Z at or below 1e-10 is raised to 1e-10 before projecting, so the point
+						// lies just in front of the camera plane; a copy of the input is changed,
+						// so the caller's RotationCenter tuple keeps its value.
+						hv_RotationCenter_COPY_INP_TMP[2] = 0.0000000001;
+					}
+					hv_RowCrossCenter.Dispose(); hv_ColumnCrossCenter.Dispose();
+					using (new HDevDisposeHelper())
+					{
+						HOperatorSet.Project3dPoint(hv_RotationCenter_COPY_INP_TMP.TupleSelect(
+							0), hv_RotationCenter_COPY_INP_TMP.TupleSelect(1), hv_RotationCenter_COPY_INP_TMP.TupleSelect(
+							2), hv_CamParam, out hv_RowCrossCenter, out hv_ColumnCrossCenter);
+					}
+					//
+					hv_AngleCross.Dispose();
+					using (new HDevDisposeHelper())
+					{
+						// 90 degrees gives an upright "+" cross; VisualizeRotationCenter equal to
+						// 1 turns it 45 degrees into an "x".
+						hv_AngleCross = new HTuple(90).TupleRad();
+					}
+					if ((int)(new HTuple(hv_VisualizeRotationCenter.TupleEqual(1))) != 0)
+					{
+						hv_AngleCross.Dispose();
+						using (new HDevDisposeHelper())
+						{
+							hv_AngleCross = new HTuple(45).TupleRad();
+						}
+					}
+					ho_ContoursCross.Dispose();
+					using (new HDevDisposeHelper())
+					{
+						HOperatorSet.GenCrossContourXld(out ho_ContoursCross, hv_RowCrossCenter,
+							hv_ColumnCrossCenter, hv_TrackballRadiusPixel / 25.0, hv_AngleCross);
+					}
+					// The cross is drawn twice, wide in light gray and then thin in dim gray, so
+					// it stays visible on light and dark backgrounds.
+					HOperatorSet.SetLineWidth(hv_WindowHandleBuffer, 3);
+					hv_ColorBefore.Dispose();
+					HOperatorSet.QueryColor(hv_WindowHandleBuffer, out hv_ColorBefore);
+					HOperatorSet.SetColor(hv_WindowHandleBuffer, "light gray");
+					HOperatorSet.DispXld(ho_ContoursCross, hv_WindowHandleBuffer);
+					HOperatorSet.SetLineWidth(hv_WindowHandleBuffer, 1);
+					HOperatorSet.SetColor(hv_WindowHandleBuffer, "dim gray");
+					HOperatorSet.DispXld(ho_ContoursCross, hv_WindowHandleBuffer);
+				}
+				//
+				//Visualize title and information text
+				disp_title_and_information(hv_WindowHandleBuffer, hv_Title, hv_Information);
+				//
+				//Visualize continue button
+				if ((int)(new HTuple(hv_DisplayContinueButton.TupleEqual("true"))) != 0)
+				{
+					disp_continue_button(hv_WindowHandleBuffer);
+				}
+				// Every local is freed here and in the catch block, because HALCON tuples and
+				// objects hold native memory.
+				ho_ContoursEllipse.Dispose();
+				ho_ContoursCross.Dispose();
+				ho_ModelContours.Dispose();
+				hv_RotationCenter_COPY_INP_TMP.Dispose();
+				hv_SceneInstanceIndex.Dispose();
+				hv_Exception.Dispose();
+				hv_I.Dispose();
+				hv_GenParamNameWithColor.Dispose();
+				hv_GenParamValueWithColor.Dispose();
+				hv_CenterOfMass.Dispose();
+				hv_Hommat3d.Dispose();
+				hv_CenterOfMassTransformed.Dispose();
+				hv_X.Dispose();
+				hv_Y.Dispose();
+				hv_Z.Dispose();
+				hv_Row.Dispose();
+				hv_Column.Dispose();
+				hv_LabelsRows.Dispose();
+				hv_LabelWidths.Dispose();
+				hv_LabelHeights.Dispose();
+				hv_Kth.Dispose();
+				hv_LabelLines.Dispose();
+				hv_Ascent.Dispose();
+				hv_Descent.Dispose();
+				hv_LineWidth.Dispose();
+				hv_LineHeight.Dispose();
+				hv_RowCrossCenter.Dispose();
+				hv_ColumnCrossCenter.Dispose();
+				hv_ColorBefore.Dispose();
+				hv_AngleCross.Dispose();
+
+				return;
+			}
+			catch (HalconException HDevExpDefaultException1)
+			{
+				ho_ContoursEllipse.Dispose();
+				ho_ContoursCross.Dispose();
+				ho_ModelContours.Dispose();
+				hv_RotationCenter_COPY_INP_TMP.Dispose();
+				hv_SceneInstanceIndex.Dispose();
+				hv_Exception.Dispose();
+				hv_I.Dispose();
+				hv_GenParamNameWithColor.Dispose();
+				hv_GenParamValueWithColor.Dispose();
+				hv_CenterOfMass.Dispose();
+				hv_Hommat3d.Dispose();
+				hv_CenterOfMassTransformed.Dispose();
+				hv_X.Dispose();
+				hv_Y.Dispose();
+				hv_Z.Dispose();
+				hv_Row.Dispose();
+				hv_Column.Dispose();
+				hv_LabelsRows.Dispose();
+				hv_LabelWidths.Dispose();
+				hv_LabelHeights.Dispose();
+				hv_Kth.Dispose();
+				hv_LabelLines.Dispose();
+				hv_Ascent.Dispose();
+				hv_Descent.Dispose();
+				hv_LineWidth.Dispose();
+				hv_LineHeight.Dispose();
+				hv_RowCrossCenter.Dispose();
+				hv_ColumnCrossCenter.Dispose();
+				hv_ColorBefore.Dispose();
+				hv_AngleCross.Dispose();
+
+				// The HALCON exception is rethrown to the caller after cleanup.
+				throw HDevExpDefaultException1;
+			}
+		}
+		public static void gen_cam_par_area_scan_division(HTuple hv_Focus, HTuple hv_Kappa,
+												HTuple hv_Sx, HTuple hv_Sy, HTuple hv_Cx, HTuple hv_Cy, HTuple hv_ImageWidth,
+												HTuple hv_ImageHeight, out HTuple hv_CameraParam)
+		{
+
+
+
+			// Initialize local and output iconic variables 
+			//This procedure generates camera parameters
+			//for the area scan division model.
+			//
+			hv_CameraParam = new HTuple();
+			hv_CameraParam.Dispose();
+			using (new HDevDisposeHelper())
+			{
+				hv_CameraParam = new HTuple();
+				hv_CameraParam[0] = "area_scan_division";
+				// The result is the model name followed by eight values in fixed order: focus,
+				// kappa, sx, sy, cx, cy, width, height.
+				hv_CameraParam = hv_CameraParam.TupleConcat(hv_Focus, hv_Kappa, hv_Sx, hv_Sy,
+										  hv_Cx, hv_Cy, hv_ImageWidth, hv_ImageHeight);
+			}
+			return;
+		}
+
+		// Chapter: Development
+		// Short Description: Get the data of the fields of a camera parameter tuple for the calibration or image acquisition.
+		public static void get_cam_par_data(HTuple hv_CameraParam, HTuple hv_ParamName,
+													out HTuple hv_ParamValue)
+		{
+
+
+
+			HTuple hv_CamParamName = new HTuple(), hv_CamParamNameGen = new HTuple();
+			HTuple hv_Indices = new HTuple(), hv_I = new HTuple();
+			HTuple hv_IndicesOfName = new HTuple();
+			// Initialize local and output iconic variables 
+			hv_ParamValue = new HTuple();
+			try
+			{
+				//This procedure gets the data of the fields from
+				//calibration and image acquisition parameter tuples.
+				//The names of the parameters to be returned are given
+				//by the tuple ParamName. E.g.
+				//
+				//  gen_cam_par_area_scan_telecentric_division(..., CameraParam)
+				//  get_cam_par_data(CameraParam, ['camera_type', 'focus', 'kappa'], Data)
+				//
+				//will set 'Data[0]' to 'area_scan_telecentric_division',
+				//'Data[1]' to the focus and 'Data[2]' to the kappa value.
+				//
+				//Obtain the names of the parameters in the tuple CameraParam
+				//and select the required values.
+				hv_CamParamName.Dispose(); hv_CamParamNameGen.Dispose();
+				get_cam_par_names(hv_CameraParam, out hv_CamParamNameGen, out hv_CamParamName);
+				//
+				hv_ParamValue.Dispose();
+				hv_ParamValue = new HTuple();
+				//Loop over the parameters to be returned.
+				HTuple end_val16 = (new HTuple(hv_ParamName.TupleLength())) - 1;
+				HTuple step_val16 = 1;
+				for (hv_Indices = 0; hv_Indices.Continue(end_val16, step_val16); hv_Indices = hv_Indices.TupleAdd(step_val16))
+				{
+					hv_I.Dispose();
+					using (new HDevDisposeHelper())
+					{
+						hv_I = hv_ParamName.TupleSelect(hv_Indices);
+					}
+					//'camera_type' is not one of the parameter names
+					//and has to be treated separately.
+					if ((int)(new HTuple(hv_I.TupleEqual("camera_type"))) != 0)
+					{
+						using (new HDevDisposeHelper())
+						{
+							{
+								HTuple ExpTmpLocalVar_ParamValue = hv_ParamValue.TupleConcat(hv_CamParamNameGen);
+								hv_ParamValue.Dispose();
+								hv_ParamValue = ExpTmpLocalVar_ParamValue;
+							}
+						}
+					}
+					else
+					{
+						hv_IndicesOfName.Dispose();
+						using (new HDevDisposeHelper())
+						{
+							hv_IndicesOfName = hv_CamParamName.TupleFind(hv_I);
+						}
+						//Obtain value of given camera parameter.
+						if ((int)(new HTuple(hv_IndicesOfName.TupleNotEqual(-1))) != 0)
+						{
+							using (new HDevDisposeHelper())
+							{
+								{
+									// TupleFind gives the index of the name in the name list; that
+									// index is used directly on CameraParam, so the name list must
+									// line up with the tuple positions.
+									HTuple ExpTmpLocalVar_ParamValue = hv_ParamValue.TupleConcat(hv_CameraParam.TupleSelect(
+												hv_IndicesOfName));
+									hv_ParamValue.Dispose();
+									hv_ParamValue = ExpTmpLocalVar_ParamValue;
+								}
+							}
+						}
+						else
+						{
+							throw new HalconException("Unknown camera parameter " + hv_I);
+						}
+					}
+				}
+				hv_CamParamName.Dispose();
+				hv_CamParamNameGen.Dispose();
+				hv_Indices.Dispose();
+				hv_I.Dispose();
+				hv_IndicesOfName.Dispose();
+
+				return;
+			}
+			catch (HalconException HDevExpDefaultException1)
+			{
+				hv_CamParamName.Dispose();
+				hv_CamParamNameGen.Dispose();
+				hv_Indices.Dispose();
+				hv_I.Dispose();
+				hv_IndicesOfName.Dispose();
+
+				throw HDevExpDefaultException1;
+			}
+		}
+	}
+}
