@@ -597,5 +597,326 @@ namespace VisionWindow
 				throw HDevExpDefaultException1;
 			}
 		}
+		// Global variables of the 3D viewer procedures.
+		public static HTuple gUsesOpenGL = "true";
+		public static HTuple gAlphaDeselected = 0.3;
+		public static HTuple gLabelsDecor = new HTuple("black").TupleConcat("false");
+		public static HTuple gDispObjOffset = new HTuple(0).TupleConcat(0);
+
+		public static void ExpSetGlobalVar_gUsesOpenGL(HTuple val) { gUsesOpenGL = val; }
+		public static HTuple ExpGetGlobalVar_gUsesOpenGL() { return gUsesOpenGL; }
+		public static void ExpSetGlobalVar_gAlphaDeselected(HTuple val) { gAlphaDeselected = val; }
+		public static HTuple ExpGetGlobalVar_gAlphaDeselected() { return gAlphaDeselected; }
+		public static void ExpSetGlobalVar_gLabelsDecor(HTuple val) { gLabelsDecor = val; }
+		public static HTuple ExpGetGlobalVar_gLabelsDecor() { return gLabelsDecor; }
+		public static void ExpSetGlobalVar_gDispObjOffset(HTuple val) { gDispObjOffset = val; }
+		public static HTuple ExpGetGlobalVar_gDispObjOffset() { return gDispObjOffset; }
+
+		// Short Description: Write one or more lines of text into the window.
+		public static void disp_message(HTuple hv_WindowHandle, HTuple hv_String, HTuple hv_CoordSystem,
+			HTuple hv_Row, HTuple hv_Column, HTuple hv_Color, HTuple hv_Box)
+		{
+			HTuple hv_Row1, hv_Column1, hv_Row2, hv_Column2, hv_R, hv_C, hv_Width, hv_Height;
+			HTuple hv_Lines = new HTuple(), hv_Parts, hv_Ascent, hv_Descent, hv_W, hv_H;
+			HTuple hv_MaxWidth = 0, hv_LineHeight = 0, hv_ScaleRow = 1.0, hv_ScaleColumn = 1.0;
+			HOperatorSet.GetPart(hv_WindowHandle, out hv_Row1, out hv_Column1, out hv_Row2, out hv_Column2);
+			HOperatorSet.GetWindowExtents(hv_WindowHandle, out hv_R, out hv_C, out hv_Width, out hv_Height);
+			//Text is measured in window pixels; the part gives the image units of one pixel.
+			hv_ScaleRow = ((hv_Row2 - hv_Row1) + 1) / (1.0 * hv_Height);
+			hv_ScaleColumn = ((hv_Column2 - hv_Column1) + 1) / (1.0 * hv_Width);
+			hv_R = hv_Row;
+			hv_C = hv_Column;
+			if ((int)(new HTuple(hv_CoordSystem.TupleEqual("window"))) != 0)
+			{
+				hv_R = hv_Row1 + (hv_Row * hv_ScaleRow);
+				hv_C = hv_Column1 + (hv_Column * hv_ScaleColumn);
+			}
+			//Each element is split into its lines.
+			for (int i = 0; i < hv_String.TupleLength(); i++)
+			{
+				HOperatorSet.TupleSplit(hv_String.TupleSelect(i).ToString(), "\n", out hv_Parts);
+				hv_Lines = hv_Lines.TupleConcat(hv_Parts);
+			}
+			for (int i = 0; i < hv_Lines.TupleLength(); i++)
+			{
+				HOperatorSet.GetStringExtents(hv_WindowHandle, hv_Lines.TupleSelect(i), out hv_Ascent, out hv_Descent, out hv_W, out hv_H);
+				hv_MaxWidth = hv_MaxWidth.TupleMax2(hv_W);
+				hv_LineHeight = hv_LineHeight.TupleMax2(hv_H);
+			}
+			if ((int)(new HTuple(hv_Box.TupleEqual("true"))) != 0)
+			{
+				HRegion ho_Box = new HRegion();
+				ho_Box.GenRectangle1((double)(hv_R - (2 * hv_ScaleRow)), (double)(hv_C - (4 * hv_ScaleColumn)),
+					(double)(hv_R + (((hv_LineHeight * hv_Lines.TupleLength()) + 2) * hv_ScaleRow)),
+					(double)(hv_C + ((hv_MaxWidth + 4) * hv_ScaleColumn)));
+				HOperatorSet.SetDraw(hv_WindowHandle, "fill");
+				HOperatorSet.SetColor(hv_WindowHandle, "light gray");
+				HOperatorSet.DispObj(ho_Box, hv_WindowHandle);
+			}
+			for (int i = 0; i < hv_Lines.TupleLength(); i++)
+			{
+				//An empty Color keeps the current one; colors repeat over the lines.
+				if (hv_Color.TupleLength() > 0)
+				{
+					HOperatorSet.SetColor(hv_WindowHandle, hv_Color.TupleSelect(i % hv_Color.TupleLength()));
+				}
+				HOperatorSet.SetTposition(hv_WindowHandle, hv_R + ((hv_LineHeight * i) * hv_ScaleRow), hv_C);
+				HOperatorSet.WriteString(hv_WindowHandle, hv_Lines.TupleSelect(i));
+			}
+		}
+
+		// Short Description: Display the title at the top left and the information at the bottom left.
+		public static void disp_title_and_information(HTuple hv_WindowHandle, HTuple hv_Title, HTuple hv_Information)
+		{
+			HTuple hv_R, hv_C, hv_Width, hv_Height, hv_Ascent, hv_Descent, hv_W, hv_H, hv_Lines = new HTuple(), hv_Parts;
+			HOperatorSet.GetWindowExtents(hv_WindowHandle, out hv_R, out hv_C, out hv_Width, out hv_Height);
+			if (hv_Title.TupleLength() > 0)
+			{
+				disp_message(hv_WindowHandle, hv_Title, "window", 12, 12, "black", "false");
+			}
+			for (int i = 0; i < hv_Information.TupleLength(); i++)
+			{
+				HOperatorSet.TupleSplit(hv_Information.TupleSelect(i).ToString(), "\n", out hv_Parts);
+				hv_Lines = hv_Lines.TupleConcat(hv_Parts);
+			}
+			if (hv_Lines.TupleLength() > 0)
+			{
+				HOperatorSet.GetStringExtents(hv_WindowHandle, hv_Lines.TupleSelect(0), out hv_Ascent, out hv_Descent, out hv_W, out hv_H);
+				disp_message(hv_WindowHandle, hv_Lines, "window", hv_Height - 12 - (hv_H * hv_Lines.TupleLength()), 12, "black", "false");
+			}
+		}
+
+		// Short Description: The Continue button's text and rectangle (window coordinates).
+		private static void get_continue_button(HTuple hv_WindowHandle, out HTuple hv_Text, out HTuple hv_Row1,
+			out HTuple hv_Column1, out HTuple hv_Row2, out HTuple hv_Column2)
+		{
+			HTuple hv_R, hv_C, hv_Width, hv_Height, hv_Ascent, hv_Descent, hv_W, hv_H;
+			hv_Text = " Continue ";
+			HOperatorSet.GetWindowExtents(hv_WindowHandle, out hv_R, out hv_C, out hv_Width, out hv_Height);
+			HOperatorSet.GetStringExtents(hv_WindowHandle, hv_Text, out hv_Ascent, out hv_Descent, out hv_W, out hv_H);
+			hv_Row1 = hv_Height - hv_H - 12;
+			hv_Column1 = hv_Width - hv_W - 12;
+			hv_Row2 = hv_Row1 + hv_H + 2;
+			hv_Column2 = hv_Column1 + hv_W + 4;
+		}
+
+		// Short Description: Display a boxed Continue button at the bottom right.
+		public static void disp_continue_button(HTuple hv_WindowHandle)
+		{
+			HTuple hv_Text, hv_Row1, hv_Column1, hv_Row2, hv_Column2;
+			get_continue_button(hv_WindowHandle, out hv_Text, out hv_Row1, out hv_Column1, out hv_Row2, out hv_Column2);
+			disp_message(hv_WindowHandle, hv_Text, "window", hv_Row1, hv_Column1, "black", "true");
+		}
+
+		// Short Description: Display the object models projected with their poses, without OpenGL.
+		public static void disp_object_model_no_opengl(out HObject ho_ModelContours, HTuple hv_ObjectModel3DID,
+			HTuple hv_GenParamName, HTuple hv_GenParamValue, HTuple hv_WindowHandle, HTuple hv_CamParam, HTuple hv_Poses)
+		{
+			HObject ho_Contours;
+			HTuple hv_Color, hv_Index;
+			HOperatorSet.GenEmptyObj(out ho_ModelContours);
+			for (int i = 0; i < hv_ObjectModel3DID.TupleLength(); i++)
+			{
+				HOperatorSet.ProjectObjectModel3d(out ho_Contours, hv_ObjectModel3DID.TupleSelect(i), hv_CamParam,
+					hv_Poses.TupleSelectRange(i * 7, (i * 7) + 6), new HTuple(), new HTuple());
+				//"color_<index>" sets the color of one model, "color" that of all.
+				hv_Color = "green";
+				hv_Index = hv_GenParamName.TupleFind("color");
+				if ((int)(new HTuple(hv_Index.TupleNotEqual(-1))) != 0)
+				{
+					hv_Color = hv_GenParamValue.TupleSelect(hv_Index.TupleSelect(0));
+				}
+				hv_Index = hv_GenParamName.TupleFind("color_" + new HTuple(i));
+				if ((int)(new HTuple(hv_Index.TupleNotEqual(-1))) != 0)
+				{
+					hv_Color = hv_GenParamValue.TupleSelect(hv_Index.TupleSelect(0));
+				}
+				HOperatorSet.SetColor(hv_WindowHandle, hv_Color);
+				HOperatorSet.DispObj(ho_Contours, hv_WindowHandle);
+				HOperatorSet.ConcatObj(ho_ModelContours, ho_Contours, out ho_ModelContours);
+			}
+		}
+
+		// Short Description: Get the camera type and the names of the camera parameters, in tuple order.
+		public static void get_cam_par_names(HTuple hv_CameraParam, out HTuple hv_CameraType, out HTuple hv_ParamNames)
+		{
+			hv_CameraType = hv_CameraParam.TupleSelect(0);
+			if ((int)((new HTuple(hv_CameraType.TupleEqual("area_scan_division"))).TupleOr(
+				new HTuple(hv_CameraType.TupleEqual("area_scan_telecentric_division")))) != 0)
+			{
+				hv_ParamNames = new HTuple("camera_type").TupleConcat("focus", "kappa", "sx", "sy", "cx", "cy",
+					"image_width", "image_height");
+			}
+			else
+			{
+				throw new HalconException("Unknown camera type " + hv_CameraType);
+			}
+		}
+
+		// Short Description: Project an image point onto the virtual trackball.
+		public static void project_point_on_trackball(HTuple hv_X, HTuple hv_Y, HTuple hv_VirtualTrackball,
+			HTuple hv_TrackballSize, out HTuple hv_V)
+		{
+			HTuple hv_R, hv_Z;
+			hv_R = ((hv_X * hv_X) + (hv_Y * hv_Y)).TupleSqrt();
+			if ((int)(new HTuple(hv_VirtualTrackball.TupleEqual("shoemake"))) != 0)
+			{
+				//Sphere within the trackball, 0 outside.
+				hv_Z = 0.0;
+				if ((int)(new HTuple(hv_R.TupleGreater(hv_TrackballSize))) == 0)
+				{
+					hv_Z = ((hv_TrackballSize * hv_TrackballSize) - (hv_R * hv_R)).TupleSqrt();
+				}
+			}
+			else if ((int)(new HTuple(hv_VirtualTrackball.TupleEqual("bell"))) != 0)
+			{
+				//Sphere within, hyperbolic sheet outside.
+				if ((int)(new HTuple(hv_R.TupleLess(hv_TrackballSize * 0.70710678))) != 0)
+				{
+					hv_Z = ((hv_TrackballSize * hv_TrackballSize) - (hv_R * hv_R)).TupleSqrt();
+				}
+				else
+				{
+					hv_Z = (hv_TrackballSize * hv_TrackballSize) / (2.0 * hv_R);
+				}
+			}
+			else
+			{
+				throw new HalconException("Unknown trackball " + hv_VirtualTrackball);
+			}
+			hv_V = hv_X.TupleConcat(hv_Y, hv_Z);
+		}
+
+		// Short Description: Interactively view 3D object models; a left drag rotates them, Continue ends.
+		public static void visualize_object_model_3d(HTuple hv_WindowHandle, HTuple hv_ObjectModel3D,
+			HTuple hv_CamParam, HTuple hv_PoseIn, HTuple hv_GenParamName, HTuple hv_GenParamValue,
+			HTuple hv_Title, HTuple hv_Label, HTuple hv_Information, out HTuple hv_PoseOut)
+		{
+			HTuple hv_R, hv_C, hv_Width, hv_Height, hv_CamParamWin, hv_Center, hv_Diameter, hv_Distance;
+			HTuple hv_Poses, hv_Scene3D, hv_CameraIndex, hv_Instances, hv_Labels, hv_Num, hv_HomMat3D;
+			HTuple hv_X, hv_Y, hv_Z, hv_RotationCenter = new HTuple(), hv_TrackballRadius, hv_TrackballCenterRow, hv_TrackballCenterCol;
+			HTuple hv_Text, hv_BRow1, hv_BColumn1, hv_BRow2, hv_BColumn2, hv_Row = 0, hv_Column = 0, hv_Button = 0;
+			HTuple hv_LastRow = 0, hv_LastColumn = 0, hv_LastButton = 0, hv_Quat, hv_PoseRot, hv_Pose;
+			HTuple hv_ToCenter, hv_FromCenter;
+			bool dragging = false, redraw = true;
+			HOperatorSet.GetWindowExtents(hv_WindowHandle, out hv_R, out hv_C, out hv_Width, out hv_Height);
+			HOperatorSet.SetPart(hv_WindowHandle, 0, 0, hv_Height - 1, hv_Width - 1);
+			//The camera fits the window.
+			if ((int)(new HTuple(hv_CamParam.TupleLength()).TupleEqual(0)) != 0)
+			{
+				gen_cam_par_area_scan_division(0.06, 0, 8.5e-6, 8.5e-6, hv_Width / 2.0, hv_Height / 2.0, hv_Width, hv_Height, out hv_CamParamWin);
+			}
+			else
+			{
+				set_cam_par_data(hv_CamParam, new HTuple("image_width").TupleConcat("image_height"),
+					hv_Width.TupleConcat(hv_Height), out hv_CamParamWin);
+			}
+			hv_Num = hv_ObjectModel3D.TupleLength();
+			//Without a pose, the models' centre is put in front of the camera so that their diameter fits.
+			hv_Poses = hv_PoseIn;
+			if ((int)(new HTuple(hv_PoseIn.TupleLength()).TupleEqual(0)) != 0)
+			{
+				HOperatorSet.GetObjectModel3dParams(hv_ObjectModel3D.TupleSelect(0), "center", out hv_Center);
+				HOperatorSet.GetObjectModel3dParams(hv_ObjectModel3D.TupleSelect(0), "diameter", out hv_Diameter);
+				hv_Distance = (hv_Diameter * hv_CamParamWin.TupleSelect(1)) / ((0.6 * Math.Min((double)hv_Width, (double)hv_Height)) * hv_CamParamWin.TupleSelect(3));
+				hv_PoseIn = (new HTuple(0.0) - hv_Center.TupleSelect(0)).TupleConcat(new HTuple(0.0) - hv_Center.TupleSelect(1),
+					hv_Distance - hv_Center.TupleSelect(2), 0, 0, 0, 0);
+			}
+			if ((int)(new HTuple(hv_PoseIn.TupleLength()).TupleEqual(7)) != 0)
+			{
+				hv_Poses = new HTuple();
+				for (int i = 0; i < (int)hv_Num; i++)
+				{
+					hv_Poses = hv_Poses.TupleConcat(hv_PoseIn);
+				}
+			}
+			//The models turn about the mean of their centres, in camera coordinates.
+			for (int i = 0; i < (int)hv_Num; i++)
+			{
+				HOperatorSet.GetObjectModel3dParams(hv_ObjectModel3D.TupleSelect(i), "center", out hv_Center);
+				HOperatorSet.PoseToHomMat3d(hv_Poses.TupleSelectRange(i * 7, (i * 7) + 6), out hv_HomMat3D);
+				HOperatorSet.AffineTransPoint3d(hv_HomMat3D, hv_Center.TupleSelect(0), hv_Center.TupleSelect(1),
+					hv_Center.TupleSelect(2), out hv_X, out hv_Y, out hv_Z);
+				hv_RotationCenter = (hv_RotationCenter.TupleLength() == 0) ? hv_X.TupleConcat(hv_Y, hv_Z)
+					: hv_RotationCenter + hv_X.TupleConcat(hv_Y, hv_Z);
+			}
+			hv_RotationCenter = hv_RotationCenter / (1.0 * hv_Num);
+			hv_ToCenter = hv_RotationCenter.TupleConcat(0, 0, 0, 0);
+			hv_FromCenter = (new HTuple(0.0) - hv_RotationCenter).TupleConcat(0, 0, 0, 0);
+			HOperatorSet.CreateScene3d(out hv_Scene3D);
+			HOperatorSet.AddScene3dCamera(hv_Scene3D, hv_CamParamWin, out hv_CameraIndex);
+			HOperatorSet.AddScene3dInstance(hv_Scene3D, hv_ObjectModel3D, hv_Poses, out hv_Instances);
+			hv_Labels = hv_Label;
+			if ((int)(new HTuple(hv_Label.TupleLength()).TupleEqual(0)) != 0)
+			{
+				hv_Labels = 0;
+			}
+			hv_TrackballRadius = 0.4 * Math.Min((double)hv_Width, (double)hv_Height);
+			hv_TrackballCenterRow = hv_Height / 2.0;
+			hv_TrackballCenterCol = hv_Width / 2.0;
+			get_continue_button(hv_WindowHandle, out hv_Text, out hv_BRow1, out hv_BColumn1, out hv_BRow2, out hv_BColumn2);
+			HImage ho_Background = new HImage();
+			ho_Background.GenImageConst("byte", (int)hv_Width, (int)hv_Height);
+			ho_Background = ho_Background.ScaleImage(1, 230);
+			while (true)
+			{
+				if (redraw)
+				{
+					HOperatorSet.SetScene3dInstancePose(hv_Scene3D, hv_Instances, hv_Poses);
+					dump_image_output(ho_Background, hv_WindowHandle, hv_Scene3D, HTuple.TupleGenConst(hv_Num, 1.0),
+						hv_ObjectModel3D, hv_GenParamName, hv_GenParamValue, hv_CamParamWin, hv_Poses, 0, hv_Title,
+						hv_Information, hv_Labels, dragging ? 1 : 0, "true", hv_TrackballCenterRow, hv_TrackballCenterCol,
+						hv_TrackballRadius, HTuple.TupleGenConst(hv_Num, 1), 0, hv_RotationCenter);
+					redraw = false;
+				}
+				System.Threading.Thread.Sleep(10);
+				try
+				{
+					HOperatorSet.GetMpositionSubPix(hv_WindowHandle, out hv_Row, out hv_Column, out hv_Button);
+				}
+				catch (HalconException)
+				{
+					hv_Button = 0;
+				}
+				if ((int)hv_Button == 1 && (int)hv_LastButton != 1)
+				{
+					//A click on Continue ends the viewer; any other press starts a rotation.
+					if ((double)hv_Row >= (double)hv_BRow1 && (double)hv_Row <= (double)hv_BRow2 &&
+						(double)hv_Column >= (double)hv_BColumn1 && (double)hv_Column <= (double)hv_BColumn2)
+					{
+						break;
+					}
+					dragging = true;
+					redraw = true;
+				}
+				else if ((int)hv_Button == 1 && dragging && (int)(hv_Row.TupleConcat(hv_Column).TupleEqual(hv_LastRow.TupleConcat(hv_LastColumn))) == 0)
+				{
+					trackball((hv_LastColumn - hv_TrackballCenterCol) / hv_TrackballRadius, (hv_LastRow - hv_TrackballCenterRow) / hv_TrackballRadius,
+						(hv_Column - hv_TrackballCenterCol) / hv_TrackballRadius, (hv_Row - hv_TrackballCenterRow) / hv_TrackballRadius,
+						"shoemake", 1.0, 1.0, out hv_Quat);
+					HOperatorSet.QuatToPose(hv_Quat, out hv_PoseRot);
+					HTuple hv_NewPoses = new HTuple();
+					for (int i = 0; i < (int)hv_Num; i++)
+					{
+						HOperatorSet.PoseCompose(hv_FromCenter, hv_Poses.TupleSelectRange(i * 7, (i * 7) + 6), out hv_Pose);
+						HOperatorSet.PoseCompose(hv_PoseRot, hv_Pose, out hv_Pose);
+						HOperatorSet.PoseCompose(hv_ToCenter, hv_Pose, out hv_Pose);
+						hv_NewPoses = hv_NewPoses.TupleConcat(hv_Pose);
+					}
+					hv_Poses = hv_NewPoses;
+					redraw = true;
+				}
+				else if ((int)hv_Button != 1 && dragging)
+				{
+					dragging = false;
+					redraw = true;
+				}
+				hv_LastButton = hv_Button;
+				hv_LastRow = hv_Row;
+				hv_LastColumn = hv_Column;
+			}
+			HOperatorSet.ClearScene3d(hv_Scene3D);
+			hv_PoseOut = hv_Poses;
+		}
 	}
 }

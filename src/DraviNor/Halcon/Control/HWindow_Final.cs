@@ -1983,6 +1983,7 @@ namespace DraviNor.Halcon.Control
             this.mCtrl_HWindow.HMouseMove += new HalconDotNet.HMouseEventHandler(this.HWindowControl_HMouseMove);
             this.mCtrl_HWindow.HMouseDown += new HalconDotNet.HMouseEventHandler(this.mCtrl_HWindow_HMouseDown_1);
             this.mCtrl_HWindow.HMouseUp += new HalconDotNet.HMouseEventHandler(this.mCtrl_HWindow_HMouseUp_1);
+            this.mCtrl_HWindow.HMouseWheel += new HalconDotNet.HMouseEventHandler(this.HWindowControl_HMouseWheel);
             this.mCtrl_HWindow.MouseLeave += new System.EventHandler(this.mCtrl_HWindow_MouseLeave);
             // 
             // label1
