@@ -2010,6 +2010,7 @@ namespace DraviNor.Halcon.Control
             this.Imageid.Name = "Imageid";
             this.Imageid.Size = new System.Drawing.Size(0, 12);
             this.Imageid.TabIndex = 5;
+            this.Imageid.TextChanged += new System.EventHandler(this.Imageid_TextChanged);
             // 
             // panel1
             // 
