@@ -358,8 +358,8 @@ namespace ALRINO.VisionWindow.Tests
                     () => Ui.Mouse(c, "MouseDown", MouseButtons.Left, s.Width - 20, s.Height - 20));
                 Assert.True(Ui.Count(during, Color.FromArgb(0, 128, 0)) > 100);
                 Assert.Equal(7, pose.TupleLength());
-                // Centred and turned about the vertical axis: beta changed, the centre stays in front.
-                Assert.True(Math.Abs((double)pose[4]) > 5);
+                // Turned about the vertical axis so that the front follows the pointer; the centre stays in front.
+                Assert.True((double)pose[4] < -5);
                 Assert.True((double)pose[2] > 0);
             });
         }

@@ -891,8 +891,9 @@ namespace VisionWindow
 				}
 				else if ((int)hv_Button == 1 && dragging && (int)(hv_Row.TupleConcat(hv_Column).TupleEqual(hv_LastRow.TupleConcat(hv_LastColumn))) == 0)
 				{
-					trackball((hv_LastColumn - hv_TrackballCenterCol) / hv_TrackballRadius, (hv_LastRow - hv_TrackballCenterRow) / hv_TrackballRadius,
-						(hv_Column - hv_TrackballCenterCol) / hv_TrackballRadius, (hv_Row - hv_TrackballCenterRow) / hv_TrackballRadius,
+					//The trackball's z axis points to the viewer, so the front of the models follows the pointer.
+					trackball((hv_TrackballCenterCol - hv_LastColumn) / hv_TrackballRadius, (hv_TrackballCenterRow - hv_LastRow) / hv_TrackballRadius,
+						(hv_TrackballCenterCol - hv_Column) / hv_TrackballRadius, (hv_TrackballCenterRow - hv_Row) / hv_TrackballRadius,
 						"shoemake", 1.0, 1.0, out hv_Quat);
 					HOperatorSet.QuatToPose(hv_Quat, out hv_PoseRot);
 					HTuple hv_NewPoses = new HTuple();

@@ -2,6 +2,7 @@
 // HWindow and raises the mouse events in image coordinates (see ../shared/HALCON-STANDIN.md).
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace HalconDotNet
@@ -31,6 +32,7 @@ namespace HalconDotNet
         internal volatile bool PointerInside, Drawing, DrawLine;
         internal volatile int PointerButtons;
         internal double PointerX, PointerY;
+        bool stacked;
 
         public HWindowControl()
         {
@@ -51,7 +53,23 @@ namespace HalconDotNet
             set { window.SetPart(value.Top, value.Left, value.Bottom - 1, value.Right - 1); }
         }
 
-        protected override void OnPaint(PaintEventArgs e) { window.Render(e.Graphics, ClientSize); }
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            window.Render(e.Graphics, ClientSize);
+            if (stacked || Parent == null) return;
+            // Mono's X11 driver can stack sibling windows against their order in Controls; once the
+            // form is up, stating the order again puts the controls in front of this one on top.
+            stacked = true;
+            var t = new Timer { Interval = 500 };
+            t.Tick += (s, a) =>
+            {
+                t.Dispose();
+                if (Parent == null) return;
+                Control[] siblings = Parent.Controls.Cast<Control>().ToArray();
+                for (int i = siblings.Length - 1; i >= 0; i--) siblings[i].BringToFront();
+            };
+            t.Start();
+        }
 
         HMouseEventArgs Track(MouseEventArgs e, int buttons)
         {
