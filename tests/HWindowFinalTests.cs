@@ -197,6 +197,38 @@ namespace ALRINO.VisionWindow.Tests
             });
         }
 
+        [Fact]
+        public void SaveMenuWritesOriginalImageAndWindowDump()
+        {
+            Ui.Run(w =>
+            {
+                string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+                Directory.CreateDirectory(dir);
+                Action<string, string> save = (item, file) => Ui.During(() => Ui.Get<ToolStripMenuItem>(w, item).PerformClick(),
+                    () => { }, () => { }, () => Ui.AnswerSave(Path.Combine(dir, file)));
+                w.Image = Ui.Ramp(30, 20);
+                save("saveImg_strip", "a.bmp");
+                var back = new HImage();
+                back.ReadImage(Path.Combine(dir, "a.bmp"));
+                Assert.Equal(1, back.CountChannels());
+                Assert.Equal(17, back.GetGrayval(5, 17));
+
+                save("saveWindow_strip", "win.png");
+                using (var png = new Bitmap(Path.Combine(dir, "win.png")))
+                    Assert.Equal(w.hWindowControl.WindowSize, png.Size);
+
+                // Non-byte images are written as TIFF (32-bit float samples) or as a PLY point cloud.
+                w.Image = Ui.Ramp(30, 20, "real").ScaleImage(10, 0);
+                save("saveImg_strip", "d.tiff");
+                byte[] tiff = File.ReadAllBytes(Path.Combine(dir, "d.tiff"));
+                Assert.Equal(new byte[] { 0x49, 0x49, 42, 0 }, tiff.Take(4));
+                Assert.Equal(170f, BitConverter.ToSingle(tiff, 8 + 4 * (5 * 30 + 17)));
+                save("saveImg_strip", "d.ply");
+                string header;
+                Assert.Equal(3 * 20 * 29, Vertices(Path.Combine(dir, "d.ply"), out header).Length);
+            });
+        }
+
         static float[] Vertices(string file, out string header)
         {
             byte[] data = File.ReadAllBytes(file);

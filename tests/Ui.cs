@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -73,6 +75,16 @@ namespace ALRINO.VisionWindow.Tests
                 t.Start();
                 blocking();
             }
+        }
+
+        /// <summary>Fills in and confirms the open save dialog.</summary>
+        public static void AnswerSave(string file)
+        {
+            Form d = Application.OpenForms.Cast<Form>().Last();
+            Func<Control, IEnumerable<Control>> all = null;
+            all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+            all(d).Last(c => c.GetType() == typeof(ComboBox)).Text = file;
+            all(d).OfType<Button>().First(b => b.Text == "Save").PerformClick();
         }
 
         public static Bitmap Shot(HWindow_Final w)
