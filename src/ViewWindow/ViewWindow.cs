@@ -113,7 +113,10 @@ namespace ViewWindow
             out HTuple hv_PoseOut)
         {
             int row1, col1, row2, col2;
+            bool drawModel = _hWndControl.drawModel;
             _hWndControl.window.GetPart(out row1, out col1, out row2, out col2);
+            // The viewer's left drag turns the models, so it does not pan meanwhile.
+            _hWndControl.drawModel = true;
             try
             {
                 Writestring.visualize_object_model_3d(new HTuple(_hWndControl.window), hv_ObjectModel3D, hv_CamParam,
@@ -121,6 +124,7 @@ namespace ViewWindow
             }
             finally
             {
+                _hWndControl.drawModel = drawModel;
                 _hWndControl.window.SetPart(row1, col1, row2, col2);
                 _hWndControl.repaint();
             }

@@ -247,7 +247,9 @@ namespace HalconDotNet
             if (!control.InvokeRequired) Application.DoEvents();
             if (!control.PointerInside) throw HTuple.Err(2454, "Mouse pointer is not inside the window");
             ToImage(control.PointerX, control.PointerY, out row, out column);
-            button = control.PointerButtons;
+            // A press since the last query counts, so a quick click is not missed between two queries.
+            button = control.PointerButtons | control.Pressed;
+            control.Pressed = 0;
         }
 
         // Drawing: a left drag sets the shape, a right click ends it.

@@ -30,7 +30,7 @@ namespace HalconDotNet
         readonly int id = ++ids;
         readonly HWindow window;
         internal volatile bool PointerInside, Drawing, DrawLine;
-        internal volatile int PointerButtons;
+        internal volatile int PointerButtons, Pressed;
         internal double PointerX, PointerY;
         bool stacked;
 
@@ -102,6 +102,7 @@ namespace HalconDotNet
         protected override void OnMouseDown(MouseEventArgs e)
         {
             HMouseEventArgs h = Track(e, (PointerButtons & 7) | Code(e.Button));
+            Pressed |= Code(e.Button);
             if (Drawing && e.Button == MouseButtons.Left) window.Shape = new[] { h.Y, h.X, h.Y, h.X };
             if (Drawing && e.Button == MouseButtons.Right) Drawing = false;
             base.OnMouseDown(e);
