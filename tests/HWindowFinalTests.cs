@@ -379,16 +379,23 @@ namespace ALRINO.VisionWindow.Tests
                 HTuple pose = null;
                 Bitmap during = null;
                 int cx = s.Width / 2, cy = s.Height / 2;
+                w.Image = Ui.Ramp(200, 100);
                 Ui.During(() => w.Visualize3d(new HTuple(model), new HTuple(), new HTuple(), new HTuple(), new HTuple(),
                         "Title", new HTuple(), "Info", out pose),
-                    () => during = Ui.Shot(w),
                     () => Ui.Mouse(c, "MouseMove", MouseButtons.None, cx, cy),
                     () => Ui.Mouse(c, "MouseDown", MouseButtons.Left, cx, cy),
                     () => Ui.Mouse(c, "MouseMove", MouseButtons.Left, cx + 40, cy),
                     () => Ui.Mouse(c, "MouseUp", MouseButtons.Left, cx + 40, cy),
-                    () => Ui.Mouse(c, "MouseMove", MouseButtons.None, s.Width - 20, s.Height - 20),
-                    () => Ui.Mouse(c, "MouseDown", MouseButtons.Left, s.Width - 20, s.Height - 20));
+                    () => during = Ui.Shot(w),
+                    () =>
+                    {
+                        // A quick click on Continue ends the viewer.
+                        Ui.Mouse(c, "MouseMove", MouseButtons.None, s.Width - 20, s.Height - 20);
+                        Ui.Mouse(c, "MouseDown", MouseButtons.Left, s.Width - 20, s.Height - 20);
+                        Ui.Mouse(c, "MouseUp", MouseButtons.Left, s.Width - 20, s.Height - 20);
+                    });
                 Assert.True(Ui.Count(during, Color.FromArgb(0, 128, 0)) > 100);
+                Assert.Equal(Color.FromArgb(230, 230, 230).ToArgb(), during.GetPixel(2, 2).ToArgb()); // the drag did not pan
                 Assert.Equal(7, pose.TupleLength());
                 // Turned about the vertical axis so that the front follows the pointer; the centre stays in front.
                 Assert.True((double)pose[4] < -5);
