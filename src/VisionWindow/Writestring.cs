@@ -797,7 +797,7 @@ namespace VisionWindow
 			HTuple hv_X, hv_Y, hv_Z, hv_RotationCenter = new HTuple(), hv_TrackballRadius, hv_TrackballCenterRow, hv_TrackballCenterCol;
 			HTuple hv_Text, hv_BRow1, hv_BColumn1, hv_BRow2, hv_BColumn2, hv_Row = 0, hv_Column = 0, hv_Button = 0;
 			HTuple hv_LastRow = 0, hv_LastColumn = 0, hv_LastButton = 0, hv_Quat, hv_PoseRot, hv_Pose;
-			HTuple hv_ToCenter, hv_FromCenter;
+			HTuple hv_ToCenter, hv_FromCenter, hv_Exception;
 			bool dragging = false, redraw = true;
 			HOperatorSet.GetWindowExtents(hv_WindowHandle, out hv_R, out hv_C, out hv_Width, out hv_Height);
 			HOperatorSet.SetPart(hv_WindowHandle, 0, 0, hv_Height - 1, hv_Width - 1);
@@ -874,8 +874,14 @@ namespace VisionWindow
 				{
 					HOperatorSet.GetMpositionSubPix(hv_WindowHandle, out hv_Row, out hv_Column, out hv_Button);
 				}
-				catch (HalconException)
+				catch (HalconException HDevExpDefaultException1)
 				{
+					//Outside the window there is no input; any other error ends the viewer.
+					HDevExpDefaultException1.ToHTuple(out hv_Exception);
+					if ((int)(new HTuple(((hv_Exception.TupleSelect(0))).TupleNotEqual(2454))) != 0)
+					{
+						throw HDevExpDefaultException1;
+					}
 					hv_Button = 0;
 				}
 				if ((int)hv_Button == 1 && (int)hv_LastButton != 1)

@@ -73,8 +73,6 @@ namespace HalconDotNet
             {
                 case "center": return new HTuple(b.Select(x => (x[0] + x[1]) / 2).ToArray());
                 case "diameter": return new HTuple(Math.Sqrt(b.Sum(x => (x[1] - x[0]) * (x[1] - x[0]))));
-                case "num_points": return new HTuple(Points.Count);
-                case "bounding_box1": return new HTuple(b[0][0], b[1][0], b[2][0], b[0][1], b[1][1], b[2][1]);
                 default: throw HTuple.Err(9515, "Parameter not supported: " + name);
             }
         }

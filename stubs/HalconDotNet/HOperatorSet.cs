@@ -31,7 +31,6 @@ namespace HalconDotNet
                 Math.Asin(Math.Max(-1, Math.Min(1, m[2]))) * d, Math.Atan2(-m[1], m[0]) * d).TupleConcat(0);
         }
         public static void PoseToHomMat3d(HTuple pose, out HTuple homMat3D) { homMat3D = new HTuple(PoseMatrix(pose.Ds())); }
-        public static void HomMat3dToPose(HTuple homMat3D, out HTuple pose) { pose = MatrixPose(homMat3D.Ds()); }
         /// <summary>The pose of the transformation "pose2, then pose1".</summary>
         public static void PoseCompose(HTuple poseLeft, HTuple poseRight, out HTuple poseCompose)
         {
@@ -113,8 +112,8 @@ namespace HalconDotNet
         }
         public static void SetScene3dInstanceParam(HTuple scene3D, HTuple instanceIndex, HTuple genParamName, HTuple genParamValue)
         {
-            foreach (long i in instanceIndex.V.Select(o => (long)new HTuple(new[] { o })))
-                Scene(scene3D).InstanceParams[(i, genParamName.S(0))] = genParamValue;
+            for (int i = 0; i < instanceIndex.Length; i++)
+                Scene(scene3D).InstanceParams[(instanceIndex.L(i), genParamName.S(0))] = genParamValue;
         }
         public static void DisplayScene3d(HTuple windowHandle, HTuple scene3D, HTuple cameraIndex)
         {

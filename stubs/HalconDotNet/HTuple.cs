@@ -35,7 +35,6 @@ namespace HalconDotNet
         public static implicit operator HTuple(string v) { return new HTuple(v); }
         public static implicit operator HTuple(HHandle v) { return new HTuple(v); }
         public static explicit operator int(HTuple t) { return (int)t.L(0); }
-        public static explicit operator long(HTuple t) { return t.L(0); }
         public static explicit operator double(HTuple t) { return t.D(0); }
         public static explicit operator string(HTuple t) { return t.S(0); }
 
@@ -176,7 +175,6 @@ namespace HalconDotNet
             this.error = new HTuple(new object[] { code, Message });
         }
         public void ToHTuple(out HTuple t) { t = new HTuple(error); }
-        public int GetErrorCode() { return (int)error; }
     }
 
     /// <summary>Scope helper of exported code; tuples here need no freeing.</summary>

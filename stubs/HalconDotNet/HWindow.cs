@@ -245,6 +245,7 @@ namespace HalconDotNet
         public void GetMpositionSubPix(out double row, out double column, out int button)
         {
             if (!control.InvokeRequired) Application.DoEvents();
+            if (disposed || control.IsDisposed) throw HTuple.Err(5100, "Window is closed");
             if (!control.PointerInside) throw HTuple.Err(2454, "Mouse pointer is not inside the window");
             ToImage(control.PointerX, control.PointerY, out row, out column);
             // A press since the last query counts, so a quick click is not missed between two queries.
