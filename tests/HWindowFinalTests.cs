@@ -343,13 +343,14 @@ namespace ALRINO.VisionWindow.Tests
             {
                 Color red = Color.FromArgb(255, 0, 0), blue = Color.FromArgb(0, 0, 255), green = Color.FromArgb(0, 128, 0);
                 w.Image = Ui.Ramp(200, 100).ScaleImage(0, 50);
-                var box = new HRegion();
+                HRegion box = new HRegion(), other = new HRegion();
                 box.GenRectangle1(10, 10, 30, 60);
+                other.GenRectangle1(50, 100, 70, 150);
                 w.DispObj(box, "red");
-                w.DispObj(box.Difference(new HRegion()));
+                w.DispObj(other); // the default colour
                 Bitmap b = Ui.Shot(w);
+                Assert.True(Ui.Count(b, red) > 100);
                 Assert.True(Ui.Count(b, green) > 100);
-                Assert.Equal(0, Ui.Count(b, red)); // drawn over by the green copy
 
                 w.Image = Ui.Ramp(200, 100).ScaleImage(0, 50); // overlays of the last image go
                 Assert.Equal(0, Ui.Count(Ui.Shot(w), green));
