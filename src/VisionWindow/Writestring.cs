@@ -617,7 +617,7 @@ namespace VisionWindow
 			HTuple hv_Row, HTuple hv_Column, HTuple hv_Color, HTuple hv_Box)
 		{
 			HTuple hv_Row1, hv_Column1, hv_Row2, hv_Column2, hv_R, hv_C, hv_Width, hv_Height;
-			HTuple hv_Lines = new HTuple(), hv_Parts, hv_Ascent, hv_Descent, hv_W, hv_H;
+			HTuple hv_Lines, hv_Ascent, hv_Descent, hv_W, hv_H;
 			HTuple hv_MaxWidth = 0, hv_LineHeight = 0, hv_ScaleRow = 1.0, hv_ScaleColumn = 1.0;
 			HOperatorSet.GetPart(hv_WindowHandle, out hv_Row1, out hv_Column1, out hv_Row2, out hv_Column2);
 			HOperatorSet.GetWindowExtents(hv_WindowHandle, out hv_R, out hv_C, out hv_Width, out hv_Height);
@@ -631,12 +631,7 @@ namespace VisionWindow
 				hv_R = hv_Row1 + (hv_Row * hv_ScaleRow);
 				hv_C = hv_Column1 + (hv_Column * hv_ScaleColumn);
 			}
-			//Each element is split into its lines.
-			for (int i = 0; i < hv_String.TupleLength(); i++)
-			{
-				HOperatorSet.TupleSplit(hv_String.TupleSelect(i).ToString(), "\n", out hv_Parts);
-				hv_Lines = hv_Lines.TupleConcat(hv_Parts);
-			}
+			split_lines(hv_String, out hv_Lines);
 			for (int i = 0; i < hv_Lines.TupleLength(); i++)
 			{
 				HOperatorSet.GetStringExtents(hv_WindowHandle, hv_Lines.TupleSelect(i), out hv_Ascent, out hv_Descent, out hv_W, out hv_H);
@@ -665,20 +660,28 @@ namespace VisionWindow
 			}
 		}
 
+		// Short Description: Each element of a text tuple split into its lines.
+		private static void split_lines(HTuple hv_String, out HTuple hv_Lines)
+		{
+			HTuple hv_Parts;
+			hv_Lines = new HTuple();
+			for (int i = 0; i < hv_String.TupleLength(); i++)
+			{
+				HOperatorSet.TupleSplit(hv_String.TupleSelect(i).ToString(), "\n", out hv_Parts);
+				hv_Lines = hv_Lines.TupleConcat(hv_Parts);
+			}
+		}
+
 		// Short Description: Display the title at the top left and the information at the bottom left.
 		public static void disp_title_and_information(HTuple hv_WindowHandle, HTuple hv_Title, HTuple hv_Information)
 		{
-			HTuple hv_R, hv_C, hv_Width, hv_Height, hv_Ascent, hv_Descent, hv_W, hv_H, hv_Lines = new HTuple(), hv_Parts;
+			HTuple hv_R, hv_C, hv_Width, hv_Height, hv_Ascent, hv_Descent, hv_W, hv_H, hv_Lines;
 			HOperatorSet.GetWindowExtents(hv_WindowHandle, out hv_R, out hv_C, out hv_Width, out hv_Height);
 			if (hv_Title.TupleLength() > 0)
 			{
 				disp_message(hv_WindowHandle, hv_Title, "window", 12, 12, "black", "false");
 			}
-			for (int i = 0; i < hv_Information.TupleLength(); i++)
-			{
-				HOperatorSet.TupleSplit(hv_Information.TupleSelect(i).ToString(), "\n", out hv_Parts);
-				hv_Lines = hv_Lines.TupleConcat(hv_Parts);
-			}
+			split_lines(hv_Information, out hv_Lines);
 			if (hv_Lines.TupleLength() > 0)
 			{
 				HOperatorSet.GetStringExtents(hv_WindowHandle, hv_Lines.TupleSelect(0), out hv_Ascent, out hv_Descent, out hv_W, out hv_H);

@@ -156,8 +156,10 @@ namespace HalconDotNet
         {
             Check();
             HRegion region = regions is HImage img ? img.Domain : (HRegion)regions;
-            double[] v = region.Intersection(Domain).Pixels.Select(p => Ch[0][p.r * W + p.c]).OrderBy(x => x).ToArray();
+            double[] v = region.Intersection(Domain).Pixels.Select(p => Ch[0][p.r * W + p.c]).ToArray();
             if (v.Length == 0) { min = max = range = 0; return; }
+            if (percent > 0) Array.Sort(v);
+            else v = new[] { v.Min(), v.Max() };
             int cut = (int)(v.Length * percent / 100.0);
             min = v[Math.Min(cut, v.Length - 1)];
             max = v[Math.Max(v.Length - 1 - cut, 0)];

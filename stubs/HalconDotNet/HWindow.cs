@@ -114,7 +114,11 @@ namespace HalconDotNet
 
         public void ClearWindow()
         {
-            lock (items) items.Clear();
+            lock (items)
+            {
+                foreach (Item it in items) it.Image?.Dispose();
+                items.Clear();
+            }
             Changed();
         }
         public void SetWindowParam(string name, HTuple value)
@@ -170,6 +174,19 @@ namespace HalconDotNet
             for (int r = 0; r < image.H; r++)
                 System.Runtime.InteropServices.Marshal.Copy(px, r * image.W, data.Scan0 + r * data.Stride, image.W);
             bmp.UnlockBits(data);
+            if (image.Domain.Area == image.W * image.H)
+                lock (items)
+                {
+                    // What lies wholly under an opaque image is painted over for good: drop it.
+                    Func<double, double, bool> under = (r, c) => r >= 0 && c >= 0 && r < image.H && c < image.W;
+                    foreach (Item it in items.Where(it => it.Text == null && (it.Image == null || (it.W <= image.W && it.H <= image.H))
+                        && (it.Runs ?? new List<int[]>()).All(x => under(x[0], x[1]) && under(x[0], x[2]))
+                        && (it.Lines ?? new List<double[][]>()).All(l => l.All(p => under(p[0], p[1])))).ToList())
+                    {
+                        it.Image?.Dispose();
+                        items.Remove(it);
+                    }
+                }
             Add(new Item { Image = bmp, W = image.W, H = image.H });
         }
         public void DispColor(HImage image) { DispImage(image); }
