@@ -47,7 +47,7 @@ namespace HalconDotNet
         double tRow, tCol;
         HTuple paint = "default", windowPose = new HTuple();
         internal double[] Shape;
-        bool disposed;
+        bool disposed, drawingLine;
 
         internal HWindow(HWindowControl control) { this.control = control; }
 
@@ -240,7 +240,7 @@ namespace HalconDotNet
             if (s != null)
                 using (var pen = new Pen(color, lineWidth))
                 {
-                    if (s.Length == 4) g.DrawLine(pen, X(s[1]), Y(s[0]), X(s[3]), Y(s[2]));
+                    if (drawingLine) g.DrawLine(pen, X(s[1]), Y(s[0]), X(s[3]), Y(s[2]));
                     else g.DrawRectangle(pen, X(Math.Min(s[1], s[3])), Y(Math.Min(s[0], s[2])), (float)Math.Abs(s[3] - s[1]) * sx, (float)Math.Abs(s[2] - s[0]) * sy);
                 }
         }
@@ -273,7 +273,7 @@ namespace HalconDotNet
         // Drawing: a left drag sets the shape, a right click ends it.
         double[] Draw(double[] start, bool line)
         {
-            control.DrawLine = line;
+            drawingLine = line;
             Shape = start;
             control.Drawing = true;
             Changed();

@@ -29,7 +29,7 @@ namespace HalconDotNet
         static int ids;
         readonly int id = ++ids;
         readonly HWindow window;
-        internal volatile bool PointerInside, Drawing, DrawLine;
+        internal volatile bool PointerInside, Drawing;
         internal volatile int PointerButtons, Pressed;
         internal double PointerX, PointerY;
         bool stacked;
