@@ -218,7 +218,9 @@ namespace ALRINO.VisionWindow.Tests
                     Assert.Equal(w.hWindowControl.WindowSize, png.Size);
 
                 // Non-byte images are written as TIFF (32-bit float samples) or as a PLY point cloud.
-                w.Image = Ui.Ramp(30, 20, "real").ScaleImage(10, 0);
+                var depth = new HImageEX { ScaleZ = 10 };
+                depth.GenImageSurfaceFirstOrder("real", 0, 10, 0, 0, 0, 30, 20);
+                w.HobjectToHimage(depth);
                 save("saveImg_strip", "d.tiff");
                 byte[] tiff = File.ReadAllBytes(Path.Combine(dir, "d.tiff"));
                 Assert.Equal(new byte[] { 0x49, 0x49, 42, 0 }, tiff.Take(4));
@@ -243,13 +245,15 @@ namespace ALRINO.VisionWindow.Tests
         {
             Ui.Run(w =>
             {
-                var ramp = new HImageEX { S_min = -100, S_max = 100 };
-                ramp.GenImageSurfaceFirstOrder("real", 0, 10, 0, 0, 0, 4, 3); // 0, 10, 20, 30 per row
-                w.HobjectToHimage(ramp);
+                var depth = new HImageEX { Format = Format.tiff, ScaleX = 0.5, ScaleY = 0.25, ScaleZ = 10, S_min = -100, S_max = 100 };
+                depth.GenImageSurfaceFirstOrder("real", 1, 2, 0, 0, 0, 5, 4); // row + 2 * column, 0 .. 11
+                w.HobjectToHimage(depth);
                 string file = Path.GetTempFileName(), header;
-                w.DepthTOPoint(ramp, file);
+                w.DepthTOPoint(w.Image, file);
                 float[] v = Vertices(file, out header);
-                var expected = from r in Enumerable.Range(0, 3) from c in Enumerable.Range(1, 3) select new[] { r, c, 10f * c };
+                // Values within 2 of the minimum are dropped; z is scaled by ScaleZ.
+                var expected = from r in Enumerable.Range(0, 4) from c in Enumerable.Range(0, 5) where r + 2 * c > 2
+                               select new[] { 0.5f * r, 0.25f * c, 10f * (r + 2 * c) };
                 Assert.Equal(expected.SelectMany(p => p), v);
 
                 // The 3D menu item writes a mesh to its fixed path (relative here, as Mono sees it).
@@ -257,12 +261,12 @@ namespace ALRINO.VisionWindow.Tests
                 Directory.CreateDirectory(Path.Combine(dir, "C:", "PointCloudData"));
                 string cwd = Environment.CurrentDirectory;
                 Environment.CurrentDirectory = dir;
-                try { w.DepthTOPoint(ramp); }
+                try { w.DepthTOPoint(depth); }
                 finally { Environment.CurrentDirectory = cwd; }
                 string mesh = Directory.GetFiles(dir, "*.ply", SearchOption.AllDirectories).Single();
                 Vertices(mesh, out header);
-                Assert.Contains("element vertex 9", header);
-                Assert.Contains("element face 8", header);
+                Assert.Contains("element vertex 16", header);
+                Assert.Contains("element face 16", header);
             });
         }
 

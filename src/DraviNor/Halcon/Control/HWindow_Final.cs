@@ -508,6 +508,7 @@ namespace DraviNor.Halcon.Control
             HImage iamgeSurfaceFistXTemp = iamgeSurfaceFistX.ScaleImage(Scalex, 0);
             HImage iamgeSurfaceFistYTemp = iamgeSurfaceFistY.ScaleImage(Scaley, 0);
             HImage prepareObjectTemp = prepareObject.ScaleImage(Scalez, 0);
+            prepareObjectTemp.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out RMean);
             ObjectModel3D.XyzToObjectModel3d(iamgeSurfaceFistXTemp, iamgeSurfaceFistYTemp, prepareObjectTemp);
             HObjectModel3D ObjectModel3DTemp = ObjectModel3D.SelectPointsObjectModel3d("point_coord_z",
                 mMinValue, mMaxValue);
