@@ -290,27 +290,47 @@ namespace ALRINO.VisionWindow.Tests
             Ui.Run(w =>
             {
                 var c = w.hWindowControl;
+                var menu = Ui.Get<ContextMenuStrip>(w, "hv_MenuStrip");
                 double a = 0, b = 0, d = 0, e = 0, r1, c1, r2, c2;
+                // The right click that ends a draw is taken whole: its release, after the draw has
+                // returned and the menu is back, opens no menu.
+                Action release = () =>
+                {
+                    Ui.Wait(150);
+                    Ui.Message(c, 0x205, 50, 40);
+                    Ui.Wait(100);
+                    Assert.False(menu.Visible);
+                };
                 w.Image = Ui.Ramp(200, 100);
                 Ui.During(() => w.DrawRectangle1("red", out a, out b, out d, out e),
                     () => Ui.Mouse(c, "MouseDown", MouseButtons.Left, 150, 120),
                     () => Ui.Mouse(c, "MouseMove", MouseButtons.Left, 50, 40),
                     () => Ui.Mouse(c, "MouseUp", MouseButtons.Left, 50, 40),
-                    () => Ui.Mouse(c, "MouseDown", MouseButtons.Right, 50, 40));
+                    () => Ui.Message(c, 0x204, 50, 40));
+                release();
                 Ui.ToImage(w, 50, 40, out r1, out c1);
                 Ui.ToImage(w, 150, 120, out r2, out c2);
                 Assert.Equal(new[] { r1, c1, r2, c2 }, new[] { a, b, d, e });
-                Assert.NotNull(w.mCtrl_HWindow.ContextMenuStrip);
 
                 Ui.During(() => w.DrawRectangle1Mod("red", 5, 6, 7, 8, out a, out b, out d, out e),
-                    () => Ui.Mouse(c, "MouseDown", MouseButtons.Right, 50, 40));
+                    () => Ui.Message(c, 0x204, 50, 40));
+                release();
                 Assert.Equal(new double[] { 5, 6, 7, 8 }, new[] { a, b, d, e });
 
                 Ui.During(() => w.DrawLine("blue", out a, out b, out d, out e),
                     () => Ui.Mouse(c, "MouseDown", MouseButtons.Left, 150, 120),
                     () => Ui.Mouse(c, "MouseMove", MouseButtons.Left, 50, 40),
-                    () => Ui.Mouse(c, "MouseDown", MouseButtons.Right, 50, 40));
+                    () => Ui.Message(c, 0x204, 50, 40));
+                release();
                 Assert.Equal(new[] { r2, c2, r1, c1 }, new[] { a, b, d, e });
+
+                // A right click while no draw runs opens the menu.
+                Ui.Message(c, 0x204, 50, 40);
+                Ui.Wait(150);
+                Ui.Message(c, 0x205, 50, 40);
+                Ui.Wait(100);
+                Assert.True(menu.Visible);
+                menu.Close();
             });
         }
 

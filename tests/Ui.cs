@@ -59,6 +59,13 @@ namespace ALRINO.VisionWindow.Tests
                 .Invoke(c, new object[] { new MouseEventArgs(b, clicks, x, y, delta) });
         }
 
+        /// <summary>Hands a mouse message (0x204 right press, 0x205 right release) to the control's own message handling at window pixel (x, y).</summary>
+        public static void Message(Control c, int msg, int x, int y)
+        {
+            var m = System.Windows.Forms.Message.Create(c.Handle, msg, (IntPtr)(msg == 0x204 ? 2 : 0), (IntPtr)((y << 16) | x));
+            typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { m });
+        }
+
         public static void Wait(int ms)
         {
             DateTime end = DateTime.Now.AddMilliseconds(ms);

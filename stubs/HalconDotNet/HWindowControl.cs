@@ -32,7 +32,7 @@ namespace HalconDotNet
         internal volatile bool PointerInside, Drawing;
         internal volatile int PointerButtons, Pressed;
         internal double PointerX, PointerY;
-        bool stacked;
+        bool stacked, endingDraw;
 
         public HWindowControl()
         {
@@ -71,6 +71,19 @@ namespace HalconDotNet
             t.Start();
         }
 
+        // A right click ends a draw and is taken whole, press (0x204) and release (0x205): neither
+        // reaches the handlers, so the release opens no context menu once the draw has returned.
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == 0x204) { endingDraw = Drawing; Drawing = false; }
+            if (endingDraw && (m.Msg == 0x204 || m.Msg == 0x205))
+            {
+                endingDraw = m.Msg == 0x204;
+                return;
+            }
+            base.WndProc(ref m);
+        }
+
         HMouseEventArgs Track(MouseEventArgs e, int buttons)
         {
             PointerX = e.X; PointerY = e.Y;
@@ -104,7 +117,6 @@ namespace HalconDotNet
             HMouseEventArgs h = Track(e, (PointerButtons & 7) | Code(e.Button));
             Pressed |= Code(e.Button);
             if (Drawing && e.Button == MouseButtons.Left) window.Shape = new[] { h.Y, h.X, h.Y, h.X };
-            if (Drawing && e.Button == MouseButtons.Right) Drawing = false;
             base.OnMouseDown(e);
             HMouseDown?.Invoke(this, h);
         }
