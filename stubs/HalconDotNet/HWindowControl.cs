@@ -75,10 +75,15 @@ namespace HalconDotNet
         // reaches the handlers, so the release opens no context menu once the draw has returned.
         protected override void WndProc(ref Message m)
         {
-            if (m.Msg == 0x204) { endingDraw = Drawing; Drawing = false; }
-            if (endingDraw && (m.Msg == 0x204 || m.Msg == 0x205))
+            if (m.Msg == 0x204)
             {
-                endingDraw = m.Msg == 0x204;
+                endingDraw = Drawing;
+                Drawing = false;
+                if (endingDraw) return;
+            }
+            else if (m.Msg == 0x205 && endingDraw)
+            {
+                endingDraw = false;
                 return;
             }
             base.WndProc(ref m);
