@@ -357,6 +357,21 @@ namespace ALRINO.VisionWindow.Tests
                 Assert.True(added.Area > 20);
                 w.drawMode = 1;
                 Assert.Equal(0, stroke(added).Area);
+
+                // A single click keeps its dab where it was while the brush moves on.
+                HRegion dab = null, at = new HRegion();
+                double row, col;
+                w.drawMode = 0;
+                w.hv_Draw = true;
+                Ui.During(() => dab = w.SetROI(new HRegion()),
+                    () => Ui.Mouse(c, "MouseMove", MouseButtons.None, 100, 60),
+                    () => { Ui.Mouse(c, "MouseDown", MouseButtons.Left, 100, 60); Ui.Mouse(c, "MouseUp", MouseButtons.Left, 100, 60); },
+                    () => Ui.Mouse(c, "MouseMove", MouseButtons.None, 300, 60),
+                    () => w.hv_Draw = false);
+                Ui.ToImage(w, 100, 60, out row, out col);
+                at.GenCircle(row, col, 10);
+                Assert.True(dab.Area > 0);
+                Assert.Equal(0, dab.Difference(at).Area);
             });
         }
 

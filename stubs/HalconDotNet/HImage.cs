@@ -79,6 +79,7 @@ namespace HalconDotNet
                 if (c1 <= c2) Runs.Add(new[] { r, c1, c2 });
             }
         }
+        public HRegion CopyObj(int index, int numObj) { return new HRegion(Runs.ToList()); }
         public HRegion Union2(HRegion other) { return Combine(this, other, (x, y) => x || y); }
         public HRegion Difference(HRegion other) { return Combine(this, other, (x, y) => x && !y); }
         internal HRegion Intersection(HRegion other) { return Combine(this, other, (x, y) => x && y); }

@@ -654,6 +654,7 @@ namespace DraviNor.Halcon.Control
                 rowEnd = 0;
                 colEnd = 0;
                 m_CtrlHStatusLabelCtrl.Text = ex.Message;
+                this.DrawModel = false;
             }
         }
 
@@ -932,12 +933,12 @@ namespace DraviNor.Halcon.Control
                             switch (this.drawMode)
                             {
                                 case 0: //添加模式
-                                    // An uninitialised region takes the brush itself as its first
-                                    // shape.
+                                    // An uninitialised region takes a copy of the brush as its first
+                                    // shape, so the next GenCircle of the brush does not move it.
                                     if (region.IsInitialized())
                                         region = region.Union2(this.brushRegion);
                                     else
-                                        region = this.brushRegion;
+                                        region = this.brushRegion.CopyObj(1, -1);
                                     break;
                                 case 1://减去区域
                                     region = region.Difference(this.brushRegion);
@@ -992,12 +993,15 @@ namespace DraviNor.Halcon.Control
             }
             catch (Exception ex)
             {
-                // On failure all outputs are 0 and the message goes to the status bar.
+                // On failure all outputs are 0, the message goes to the status bar, and the draw
+                // mode and mouse handlers are restored.
                 rowBegin = 0;
                 colBegin = 0;
                 rowEnd = 0;
                 colEnd = 0;
                 m_CtrlHStatusLabelCtrl.Text = ex.Message;
+                this.DrawModel = false;
+                this.ReloadMouseEvent();
             }
         }
         public void DrawLine(string color,
@@ -1021,6 +1025,8 @@ namespace DraviNor.Halcon.Control
                 endRow = 0;
                 endCol = 0;
                 m_CtrlHStatusLabelCtrl.Text = ex.Message;
+                this.DrawModel = false;
+                this.ReloadMouseEvent();
             }
         }
 
@@ -1107,7 +1113,7 @@ namespace DraviNor.Halcon.Control
             this.mCtrl_HWindow.ContextMenuStrip = null;
             this.mCtrl_HWindow.HMouseUp -= new HMouseEventHandler(mCtrl_HWindow_HMouseUp);
             this.mCtrl_HWindow.HMouseMove -= new HMouseEventHandler(HWindowControl_HMouseMove);
-            this.mCtrl_HWindow.HMouseWheel -= new HMouseEventHandler(mCtrl_HWindow_MouseLeave);
+            this.mCtrl_HWindow.HMouseWheel -= new HMouseEventHandler(HWindowControl_HMouseWheel);
         }
         /// <summary>
         /// 将自己控制的鼠标控制事件重新加入
@@ -1117,7 +1123,7 @@ namespace DraviNor.Halcon.Control
             this.mCtrl_HWindow.ContextMenuStrip = this.hv_MenuStrip;
             this.mCtrl_HWindow.HMouseUp += new HMouseEventHandler(mCtrl_HWindow_HMouseUp);
             this.mCtrl_HWindow.HMouseMove += new HMouseEventHandler(HWindowControl_HMouseMove);
-            this.mCtrl_HWindow.HMouseWheel += new HMouseEventHandler(mCtrl_HWindow_MouseLeave);
+            this.mCtrl_HWindow.HMouseWheel += new HMouseEventHandler(HWindowControl_HMouseWheel);
         }
         #endregion
         #endregion
