@@ -7,7 +7,7 @@ namespace VisionWindow
     {
         /// <summary>
         /// Returns a copy of CameraParamIn with each name in ParamName replaced by the value at the
-        /// same position in ParamValue. Names are looked up in the index list from
+        /// same position in ParamValue. Names are looked up in the parameter names from
         /// get_cam_par_names; an unknown name throws, and the input tuple is never modified.
         /// </summary>
         public static void set_cam_par_data(HTuple hv_CameraParamIn, HTuple hv_ParamName, HTuple hv_ParamValue, out HTuple hv_CameraParamOut)
@@ -40,7 +40,8 @@ namespace VisionWindow
                     throw new HalconException("Different number of values in ParamName and ParamValue");
                 }
                 //
-                //Get valid camera parameter names.
+                //Get valid camera parameter names: hv_CPNames receives the camera type and
+                //hv_CPIndices the parameter names in tuple order.
                 hv_CPIndices.Dispose(); hv_CPNames.Dispose();
                 get_cam_par_names(hv_CameraParamIn, out hv_CPNames, out hv_CPIndices);
                 //
