@@ -341,33 +341,32 @@ namespace ALRINO.VisionWindow.Tests
             {
                 var c = w.hWindowControl;
                 w.Image = Ui.Ramp(200, 100);
-                Func<HRegion, HRegion> stroke = start =>
+                // Paints from start with the given mouse steps until hv_Draw is cleared.
+                Func<HRegion, Action[], HRegion> stroke = (start, steps) =>
                 {
                     HRegion res = null;
                     w.hv_Draw = true;
-                    Ui.During(() => res = w.SetROI(start),
-                        () => Ui.Mouse(c, "MouseMove", MouseButtons.None, 100, 60),
-                        () => Ui.Mouse(c, "MouseDown", MouseButtons.Left, 100, 60),
-                        () => Ui.Mouse(c, "MouseMove", MouseButtons.Left, 130, 60),
-                        () => Ui.Mouse(c, "MouseUp", MouseButtons.Left, 130, 60),
-                        () => w.hv_Draw = false);
+                    Ui.During(() => res = w.SetROI(start), steps.Concat(new Action[] { () => w.hv_Draw = false }).ToArray());
                     return res;
                 };
-                HRegion added = stroke(new HRegion());
+                Action[] drag = {
+                    () => Ui.Mouse(c, "MouseMove", MouseButtons.None, 100, 60),
+                    () => Ui.Mouse(c, "MouseDown", MouseButtons.Left, 100, 60),
+                    () => Ui.Mouse(c, "MouseMove", MouseButtons.Left, 130, 60),
+                    () => Ui.Mouse(c, "MouseUp", MouseButtons.Left, 130, 60) };
+                HRegion added = stroke(new HRegion(), drag);
                 Assert.True(added.Area > 20);
                 w.drawMode = 1;
-                Assert.Equal(0, stroke(added).Area);
+                Assert.Equal(0, stroke(added, drag).Area);
 
                 // A single click keeps its dab where it was while the brush moves on.
-                HRegion dab = null, at = new HRegion();
+                HRegion at = new HRegion();
                 double row, col;
                 w.drawMode = 0;
-                w.hv_Draw = true;
-                Ui.During(() => dab = w.SetROI(new HRegion()),
+                HRegion dab = stroke(new HRegion(), new Action[] {
                     () => Ui.Mouse(c, "MouseMove", MouseButtons.None, 100, 60),
                     () => { Ui.Mouse(c, "MouseDown", MouseButtons.Left, 100, 60); Ui.Mouse(c, "MouseUp", MouseButtons.Left, 100, 60); },
-                    () => Ui.Mouse(c, "MouseMove", MouseButtons.None, 300, 60),
-                    () => w.hv_Draw = false);
+                    () => Ui.Mouse(c, "MouseMove", MouseButtons.None, 300, 60) });
                 Ui.ToImage(w, 100, 60, out row, out col);
                 at.GenCircle(row, col, 10);
                 Assert.True(dab.Area > 0);

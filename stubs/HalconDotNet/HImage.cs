@@ -140,7 +140,7 @@ namespace HalconDotNet
         public void GetImageSize(out int width, out int height) { Check(); width = W; height = H; }
         public string GetImageType() { Check(); return Type; }
         public int CountChannels() { Check(); return Ch.Length; }
-        public HRegion GetDomain() { Check(); return new HRegion(Domain.Runs.ToList()); }
+        public HRegion GetDomain() { Check(); return Domain.CopyObj(1, -1); }
         public HImage FullDomain() { Check(); return new HImage(Type, W, H, Ch); }
         public HImage ReduceDomain(HRegion region) { Check(); return new HImage(Type, W, H, Ch, region.Intersection(Full)); }
         public HImage Clone() { Check(); return new HImage(Type, W, H, Ch.Select(c => (double[])c.Clone()).ToArray(), Domain); }
