@@ -180,7 +180,7 @@ namespace ALRINO.VisionWindow.Tests
             {
                 Color green = Color.FromArgb(0, 128, 0);
                 w.Image = Ui.Ramp(200, 100).ScaleImage(0, 50);
-                var cross = Ui.Get<ToolStripMenuItem>(w, "ShoeCross_strip");
+                var cross = Ui.Get<ToolStripMenuItem>(w, "ShowCross_strip");
                 cross.PerformClick();
                 Assert.True(Ui.Count(Ui.Shot(w), green) > 50);
                 cross.PerformClick();

@@ -67,7 +67,7 @@ namespace DraviNor.Halcon.Control
         private System.Windows.Forms.ToolStripMenuItem saveImg_strip;
         private System.Windows.Forms.ToolStripMenuItem saveWindow_strip;
         private System.Windows.Forms.ToolStripMenuItem barVisible_strip;
-        private System.Windows.Forms.ToolStripMenuItem ShoeCross_strip;
+        private System.Windows.Forms.ToolStripMenuItem ShowCross_strip;
         private System.Windows.Forms.ToolStripMenuItem WindowColor;
         private System.Windows.Forms.ToolStripMenuItem WindowClear;
         public System.Windows.Forms.ToolStripMenuItem ImgToDepthColor;
@@ -182,10 +182,10 @@ namespace DraviNor.Halcon.Control
             saveWindow_strip.Image = ALRINO.VisionWindow.Properties.Resources.保存窗体照片;
             saveWindow_strip.Click += new EventHandler((s, e) => SaveWindowDump());
 
-            ShoeCross_strip = new ToolStripMenuItem("显示十字线");
-            ShoeCross_strip.Image = ALRINO.VisionWindow.Properties.Resources.十字;
-            ShoeCross_strip.CheckOnClick = true;
-            ShoeCross_strip.Click += new EventHandler((s, e) => ShoetestCross());
+            ShowCross_strip = new ToolStripMenuItem("显示十字线");
+            ShowCross_strip.Image = ALRINO.VisionWindow.Properties.Resources.十字;
+            ShowCross_strip.CheckOnClick = true;
+            ShowCross_strip.Click += new EventHandler((s, e) => ToggleCross());
 
             WindowColor = new ToolStripMenuItem("显示窗体颜色");
             WindowColor.Image = ALRINO.VisionWindow.Properties.Resources.窗体颜色;
@@ -211,7 +211,7 @@ namespace DraviNor.Halcon.Control
             hv_MenuStrip.Items.Add(new ToolStripSeparator());
             hv_MenuStrip.Items.Add(saveWindow_strip);
             hv_MenuStrip.Items.Add(new ToolStripSeparator());
-            hv_MenuStrip.Items.Add(ShoeCross_strip);
+            hv_MenuStrip.Items.Add(ShowCross_strip);
             hv_MenuStrip.Items.Add(new ToolStripSeparator());
             hv_MenuStrip.Items.Add(WindowColor);
             hv_MenuStrip.Items.Add(new ToolStripSeparator());
@@ -658,9 +658,9 @@ namespace DraviNor.Halcon.Control
             }
         }
 
-        private void ShoeCross()
+        private void ShowCross()
         {
-            if (this.ShoeCross_strip.Checked)
+            if (this.ShowCross_strip.Checked)
             {
                 HXLDCont cross = new HXLDCont();
                 // The centre row keeps its half (481 rows give 240.5), but the column is halved as
@@ -668,32 +668,32 @@ namespace DraviNor.Halcon.Control
                 // height.
                 cross.GenCrossContourXld(this.hv_imageHeight / 2d, (double)(this.hv_imageWidth / 2), this.hv_imageHeight / 2d, 0);
                 viewWindow.displayHobject(cross);
-                ShoeCross_strip.Text = "隐藏十字线";
+                ShowCross_strip.Text = "隐藏十字线";
             }
             else
             {
-                ShoeCross_strip.Text = "显示十字线";
+                ShowCross_strip.Text = "显示十字线";
             }
         }
 
-        private void ShoeFouse()
+        private void ShowFocus()
         {
         }
-        private void ShoetestCross()
+        private void ToggleCross()
         {
-            if (this.ShoeCross_strip.Checked)
+            if (this.ShowCross_strip.Checked)
             {
                 HXLDCont cross = new HXLDCont();
                 cross.GenCrossContourXld(this.hv_imageHeight / 2d, (double)(this.hv_imageWidth / 2), this.hv_imageHeight / 2d, 0);
                 viewWindow.displayHobject(cross);
-                ShoeCross_strip.Text = "隐藏十字线";
+                ShowCross_strip.Text = "隐藏十字线";
             }
             else
             {
                 //这个地方只能用最原始的数据，在设置过一次拉伸以后再设置就会拉伸两次了
 
                 HobjectToHimage(this.Image);
-                ShoeCross_strip.Text = "显示十字线";
+                ShowCross_strip.Text = "显示十字线";
             }
         }
         #endregion
@@ -830,7 +830,7 @@ namespace DraviNor.Halcon.Control
                     // domain.
                     Image = new HImage(hobject).FullDomain();
 
-                    ShoeCross();
+                    ShowCross();
                 }
             }
             catch
@@ -840,7 +840,7 @@ namespace DraviNor.Halcon.Control
                     lock (obj)
                     {
                         Image = new HImage(hobject).FullDomain();
-                        ShoeCross();
+                        ShowCross();
                     }
                 }
 
