@@ -35,7 +35,7 @@ namespace DraviNor.Halcon.Control
         private bool drawModel = false;
         private string focusMethod = "energy";
         private IsVision _ControlType = IsVision.unvision;
-        private object obj = new object();
+        private object imageLock = new object();
         public int drawMode = 0; //0代表添加，1代表减去对应的灰度区域。
         /// <summary>
         /// 存放当前Brush产生的区域。
@@ -488,11 +488,11 @@ namespace DraviNor.Halcon.Control
             HObjectModel3D ObjectModel3D = new HObjectModel3D();
             double mMinValue = 0.0;
             double mMaxValue = 0.0;
-            double RMean = 0.0f;
-            HImage iamgeSurfaceFistX = new HImage();
-            HImage iamgeSurfaceFistY = new HImage();
-            HRegion imagetempRegin = intputImage.GetDomain();
-            intputImage.MinMaxGray(imagetempRegin, 0, out mMinValue, out mMaxValue, out RMean);
+            double mRange = 0.0;
+            HImage imageSurfaceFirstX = new HImage();
+            HImage imageSurfaceFirstY = new HImage();
+            HRegion imageDomain = intputImage.GetDomain();
+            intputImage.MinMaxGray(imageDomain, 0, out mMinValue, out mMaxValue, out mRange);
             HImage prepareObject = intputImage.Clone();
             hRegion2 = prepareObject.Threshold(mMinValue, mMaxValue);
             // Pixels within 2 grey values of the minimum are dropped. If that empties the region,
@@ -502,14 +502,14 @@ namespace DraviNor.Halcon.Control
             if (hRegion2.Area == 0)
                 hRegion2 = prepareObject.Threshold(mMinValue, mMaxValue);
             prepareObject = prepareObject.ReduceDomain(hRegion2);
-            intputImage.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out RMean);
-            iamgeSurfaceFistX.GenImageSurfaceFirstOrder("real", 1, 0, 0, 0, 0, hv_imageWidth, hv_imageHeight);
-            iamgeSurfaceFistY.GenImageSurfaceFirstOrder("real", 0, 1, 0, 0, 0, hv_imageWidth, hv_imageHeight);
-            HImage iamgeSurfaceFistXTemp = iamgeSurfaceFistX.ScaleImage(Scalex, 0);
-            HImage iamgeSurfaceFistYTemp = iamgeSurfaceFistY.ScaleImage(Scaley, 0);
+            intputImage.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out mRange);
+            imageSurfaceFirstX.GenImageSurfaceFirstOrder("real", 1, 0, 0, 0, 0, hv_imageWidth, hv_imageHeight);
+            imageSurfaceFirstY.GenImageSurfaceFirstOrder("real", 0, 1, 0, 0, 0, hv_imageWidth, hv_imageHeight);
+            HImage imageSurfaceFirstXTemp = imageSurfaceFirstX.ScaleImage(Scalex, 0);
+            HImage imageSurfaceFirstYTemp = imageSurfaceFirstY.ScaleImage(Scaley, 0);
             HImage prepareObjectTemp = prepareObject.ScaleImage(Scalez, 0);
-            prepareObjectTemp.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out RMean);
-            ObjectModel3D.XyzToObjectModel3d(iamgeSurfaceFistXTemp, iamgeSurfaceFistYTemp, prepareObjectTemp);
+            prepareObjectTemp.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out mRange);
+            ObjectModel3D.XyzToObjectModel3d(imageSurfaceFirstXTemp, imageSurfaceFirstYTemp, prepareObjectTemp);
             HObjectModel3D ObjectModel3DTemp = ObjectModel3D.SelectPointsObjectModel3d("point_coord_z",
                 mMinValue, mMaxValue);
             ObjectModel3DTemp.WriteObjectModel3d("ply_binary", path, new HTuple(), new HTuple());
@@ -526,11 +526,11 @@ namespace DraviNor.Halcon.Control
             HObjectModel3D ObjectModel3D = new HObjectModel3D();
             double mMinValue = 0.0;
             double mMaxValue = 0.0;
-            double RMean = 0.0f;
-            HImage iamgeSurfaceFistX = new HImage();
-            HImage iamgeSurfaceFistY = new HImage();
-            HRegion imagetempRegin = intputImage.GetDomain();
-            intputImage.MinMaxGray(imagetempRegin, 0, out mMinValue, out mMaxValue, out RMean);
+            double mRange = 0.0;
+            HImage imageSurfaceFirstX = new HImage();
+            HImage imageSurfaceFirstY = new HImage();
+            HRegion imageDomain = intputImage.GetDomain();
+            intputImage.MinMaxGray(imageDomain, 0, out mMinValue, out mMaxValue, out mRange);
             InputImageOri = intputImage.Clone();
             HImage prepareObject = intputImage.Clone();
             if (mMinValue < S_min)
@@ -538,12 +538,12 @@ namespace DraviNor.Halcon.Control
                 if (mMaxValue > S_max)
                 {
                     hRegion2 = InputImageOri.Threshold(S_min, S_max);
-                    prepareObject.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out RMean);
+                    prepareObject.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out mRange);
                 }
                 else
                 {
                     hRegion2 = InputImageOri.Threshold(S_min, mMaxValue);
-                    prepareObject.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out RMean);
+                    prepareObject.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out mRange);
                 }
             }
             else
@@ -551,7 +551,7 @@ namespace DraviNor.Halcon.Control
                 if (mMaxValue > S_max)
                 {
                     hRegion2 = InputImageOri.Threshold(mMinValue, S_max);
-                    prepareObject.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out RMean);
+                    prepareObject.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out mRange);
                 }
             }
             hRegion2 = prepareObject.Threshold(mMinValue, mMaxValue);
@@ -560,21 +560,21 @@ namespace DraviNor.Halcon.Control
             if (hRegion2.Area == 0)
                 hRegion2 = prepareObject.Threshold(mMinValue, mMaxValue);
             prepareObject = prepareObject.ReduceDomain(hRegion2);
-            iamgeSurfaceFistX.GenImageSurfaceFirstOrder("real", 1, 0, 0, 0, 0, hv_imageWidth, hv_imageHeight);
-            iamgeSurfaceFistY.GenImageSurfaceFirstOrder("real", 0, 1, 0, 0, 0, hv_imageWidth, hv_imageHeight);
-            HImage iamgeSurfaceFistXTemp = iamgeSurfaceFistX.ScaleImage(Scalex, 0);
-            HImage iamgeSurfaceFistYTemp = iamgeSurfaceFistY.ScaleImage(Scaley, 0);
+            imageSurfaceFirstX.GenImageSurfaceFirstOrder("real", 1, 0, 0, 0, 0, hv_imageWidth, hv_imageHeight);
+            imageSurfaceFirstY.GenImageSurfaceFirstOrder("real", 0, 1, 0, 0, 0, hv_imageWidth, hv_imageHeight);
+            HImage imageSurfaceFirstXTemp = imageSurfaceFirstX.ScaleImage(Scalex, 0);
+            HImage imageSurfaceFirstYTemp = imageSurfaceFirstY.ScaleImage(Scaley, 0);
             HImage prepareObjectTemp = prepareObject.ScaleImage(Scalez, 0);
             // The z limits are read on the scaled values, so the selection below matches the
             // scaled point coordinates.
-            prepareObjectTemp.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out RMean);
-            ObjectModel3D.XyzToObjectModel3d(iamgeSurfaceFistXTemp, iamgeSurfaceFistYTemp, prepareObjectTemp);
+            prepareObjectTemp.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out mRange);
+            ObjectModel3D.XyzToObjectModel3d(imageSurfaceFirstXTemp, imageSurfaceFirstYTemp, prepareObjectTemp);
             HObjectModel3D ObjectModel3DTemp = ObjectModel3D.SelectPointsObjectModel3d("point_coord_z",
                 mMinValue, mMaxValue);
-            int test1 = 0;
+            int information;
             // xyz_mapping triangulates along the pixel grid the points came from.
             ObjectModel3DTemp = ObjectModel3DTemp.TriangulateObjectModel3d("xyz_mapping",
-                new HTuple(), new HTuple(), out test1);
+                new HTuple(), new HTuple(), out information);
             ObjectModel3DTemp.WriteObjectModel3d("ply_binary", @"C:\PointCloudData\mbPointcloud.ply", new HTuple(), new HTuple());
         }
         /// <summary>
@@ -810,7 +810,7 @@ namespace DraviNor.Halcon.Control
             {
                 // This lock only serialises image updates with each other. DispObj and the text
                 // methods lock the control instance.
-                lock (obj)
+                lock (imageLock)
                 {
                     // Null or uninitialised input clears the window and disables the image menu
                     // items instead of keeping the old image.
@@ -837,7 +837,7 @@ namespace DraviNor.Halcon.Control
             {
                 try
                 {
-                    lock (obj)
+                    lock (imageLock)
                     {
                         Image = new HImage(hobject).FullDomain();
                         ShowCross();
@@ -902,33 +902,33 @@ namespace DraviNor.Halcon.Control
             {
                 this.mCtrl_HWindow.HMouseMove -= new HMouseEventHandler(HWindowControl_HMouseMove);
                 this.DrawModel = true;
-                double m_MouseX = 0.0, m_MouseY = 0.0;
-                int but = 0;
+                double mouseRow = 0.0, mouseColumn = 0.0;
+                int button = 0;
                 while (this.hv_Draw)//如果保持drawbegin的请求和对draw的读取，可以避免冲突。
                 {
                     Application.DoEvents();
                     try
                     {
-                        hv_window.GetMpositionSubPix(out m_MouseX, out m_MouseY, out but);
+                        hv_window.GetMpositionSubPix(out mouseRow, out mouseColumn, out button);
                         hv_window.GetPart(out this.current_beginRow, out this.current_beginCol,
                                    out this.current_endRow, out this.current_endCol);
                         // The brush radius follows the zoom: 1% of the visible part's diagonal. A
                         // 640×480 part has a diagonal of 800, giving a radius of 8.
-                        double sizeRem = Math.Sqrt(Math.Pow(this.current_endRow - this.current_beginRow, 2)
+                        double partDiagonal = Math.Sqrt(Math.Pow(this.current_endRow - this.current_beginRow, 2)
                             + Math.Pow(this.current_endCol - this.current_beginCol, 2));
-                        this.brushRegion.GenCircle(m_MouseX, m_MouseY, sizeRem / 100.0);
+                        this.brushRegion.GenCircle(mouseRow, mouseColumn, partDiagonal / 100.0);
                     }
                     catch (HalconException)
                     {
                         // A failed position read counts as no button, so nothing is painted on
                         // this pass.
-                        but = 0;
+                        button = 0;
                     }
 
 
-                    if (m_MouseX >= 0 && m_MouseY >= 0)
+                    if (mouseRow >= 0 && mouseColumn >= 0)
                     {
-                        if (but == 1)
+                        if (button == 1)
                         {
                             switch (this.drawMode)
                             {
@@ -1449,12 +1449,12 @@ namespace DraviNor.Halcon.Control
             #region 位置显示检索
             // e.X and e.Y are compared with the image width and height, so moves outside the image
             // update neither the status bar nor a drag.
-            double mouseX1 = e.X, mouseY1 = e.Y;
-            bool outOfX1 = mouseX1 < 0 || mouseX1 >= this.hv_imageWidth;
-            bool outOfY1 = mouseY1 < 0 || mouseY1 >= this.hv_imageHeight;
+            double mouseX = e.X, mouseY = e.Y;
+            bool outOfX = mouseX < 0 || mouseX >= this.hv_imageWidth;
+            bool outOfY = mouseY < 0 || mouseY >= this.hv_imageHeight;
 
 
-            if (outOfX1 || outOfY1) return;
+            if (outOfX || outOfY) return;
             //实时位置信息=========
             if (hv_image != null && hv_image.IsInitialized() && hv_window.IsInitialized() && this.m_CtrlHStatusLabelCtrl.Visible)
             {
@@ -1510,12 +1510,12 @@ namespace DraviNor.Halcon.Control
                                     HImage hv_ImageR = this.hv_image.AccessChannel(1);
                                     HImage hv_ImageG = this.hv_image.AccessChannel(2);
                                     HImage hv_ImageB = this.hv_image.AccessChannel(3);
-                                    double g_0, g_1, g_2;
-                                    g_0 = hv_ImageR.GetGrayval((int)mouseRow, (int)mouseColumn);
-                                    g_1 = hv_ImageG.GetGrayval((int)mouseRow, (int)mouseColumn);
-                                    g_2 = hv_ImageB.GetGrayval((int)mouseRow, (int)mouseColumn);
+                                    double red, green, blue;
+                                    red = hv_ImageR.GetGrayval((int)mouseRow, (int)mouseColumn);
+                                    green = hv_ImageG.GetGrayval((int)mouseRow, (int)mouseColumn);
+                                    blue = hv_ImageB.GetGrayval((int)mouseRow, (int)mouseColumn);
                                     str_value = string.Format("Val: ({0:000.000}, {1:000.000}, {2:000.000})",
-                                         g_0, g_1, g_2);
+                                         red, green, blue);
                                 }
                             }
                             else
@@ -1546,8 +1546,7 @@ namespace DraviNor.Halcon.Control
                             {
                                 if (b_3Dview == true)
                                 {
-                                    HTuple tupType = "rotate";
-                                    this.hv_window.UpdateWindowPose(hv_lastRow, hv_lastCol, mouseColumn, mouseRow, tupType);
+                                    this.hv_window.UpdateWindowPose(hv_lastRow, hv_lastCol, mouseColumn, mouseRow, "rotate");
                                     this.hv_window.DispObj(this.ImgView);
                                 }
                                 else if ((b_3Dview == false) && (b_leftButton == true))
@@ -1590,8 +1589,7 @@ namespace DraviNor.Halcon.Control
                                 //0x8 CONTROL键
                                 if (b_3Dview == true)
                                 {
-                                    HTuple tupType = "scale";
-                                    this.hv_window.UpdateWindowPose(hv_lastRow, hv_lastCol, mouseColumn, mouseRow, tupType);
+                                    this.hv_window.UpdateWindowPose(hv_lastRow, hv_lastCol, mouseColumn, mouseRow, "scale");
                                     this.hv_window.DispImage(this.ImgView);
                                 }
                                 break;
@@ -1603,8 +1601,7 @@ namespace DraviNor.Halcon.Control
                                 if (b_3Dview == true)
                                 {
                                     //0x10 SHIFT键
-                                    HTuple tupType = "move";
-                                    this.hv_window.UpdateWindowPose(hv_lastRow, hv_lastCol, mouseColumn, mouseRow, tupType);
+                                    this.hv_window.UpdateWindowPose(hv_lastRow, hv_lastCol, mouseColumn, mouseRow, "move");
                                     this.hv_window.DispImage(this.ImgView);
                                 }
                                 break;
@@ -1719,10 +1716,9 @@ namespace DraviNor.Halcon.Control
                 if (h_imageR == null) h_imageR = new HImage();
                 if (h_imageG == null) h_imageG = new HImage();
                 if (h_imageB == null) h_imageB = new HImage();
-                double mMinValue = 0.0, mMaxValue = 0.0, Mean = 0.0, Deviation = 0.0;
-                double RMean = 0, RMax = 0;
+                double mMinValue = 0.0, mMaxValue = 0.0, mRange = 0.0;
                 hRegion = Himage.GetDomain();
-                Himage.MinMaxGray(hRegion, 0, out mMinValue, out mMaxValue, out Mean);
+                Himage.MinMaxGray(hRegion, 0, out mMinValue, out mMaxValue, out mRange);
                 HTuple hv_R, hv_G, hv_B;
                 this.GenMyLut(out hv_R, out hv_G, out hv_B);
 
@@ -1736,7 +1732,7 @@ namespace DraviNor.Halcon.Control
                     if (mMaxValue > S_max)
                     {
                         hRegion2 = InputImageOri.Threshold(S_min, S_max);
-                        Himage.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out Deviation);
+                        Himage.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out mRange);
                     }
                     else
                     {
@@ -1747,7 +1743,7 @@ namespace DraviNor.Halcon.Control
                             mMaxValue = S_min + 1;
                         }
                         hRegion2 = InputImageOri.Threshold(S_min, mMaxValue);
-                        Himage.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out Deviation);
+                        Himage.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out mRange);
                     }
                 }
                 else
@@ -1755,7 +1751,7 @@ namespace DraviNor.Halcon.Control
                     if (mMaxValue > S_max)
                     {
                         hRegion2 = InputImageOri.Threshold(mMinValue, S_max);
-                        Himage.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out Deviation);
+                        Himage.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out mRange);
                     }
                 }
 
@@ -1766,19 +1762,18 @@ namespace DraviNor.Halcon.Control
                 // The region above was taken before scaling by Scalez, so it selects pixels by
                 // their raw values. Min and max are then read again on the scaled data.
                 InputImageOri = InputImageOri.ScaleImage(Scalez, 0);
-                InputImageOri.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out Deviation);
+                InputImageOri.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out mRange);
                 // If no pixel fell in the range, the scaled data's own extremes are used so the
                 // reduced domain is not empty.
                 if (hRegion2.Area == 0)
                     hRegion2 = InputImageOri.Threshold(mMinValue, mMaxValue);
                 InputImageOri = InputImageOri.ReduceDomain(hRegion2);
 
-                InputImageOri.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out Deviation);
-                RMean = mMinValue; RMax = mMaxValue;
+                InputImageOri.MinMaxGray(hRegion2, 0, out mMinValue, out mMaxValue, out mRange);
                 // Stretches the kept range to 0..255 before the byte conversion. A scaled range of
                 // 2..6 gives multiply 63.75 and add -127.5, so 4 becomes 127.5.
-                double multiply = 255 / (RMax - RMean);
-                double add = -1 * multiply * RMean;
+                double multiply = 255 / (mMaxValue - mMinValue);
+                double add = -1 * multiply * mMinValue;
                 InputImageOri = InputImageOri.ScaleImage(multiply, add);
                 // Byte type makes each pixel index one of the 256 entries of the lookup tables.
                 InputImageOri = InputImageOri.ConvertImageType("byte");
