@@ -70,7 +70,7 @@ namespace VisionWindow
 					)))) != 0)
 				{
 					//
-					if ((int)(new HTuple(((ExpGetGlobalVar_gUsesOpenGL()).TupleEqual((HTuple)"true")
+					if ((int)(new HTuple(((ExpGetGlobalVar_gUsesOpenGL()).TupleEqual("true")
 						))) != 0)
 					{
 						try
@@ -92,7 +92,7 @@ namespace VisionWindow
 								// Error codes 5185, 5187 and 5188 switch the global OpenGL flag to
 								// "false" for all later calls, so the check right after this try
 								// draws the same frame without OpenGL; any other code is rethrown.
-								ExpSetGlobalVar_gUsesOpenGL((HTuple)"false");
+								ExpSetGlobalVar_gUsesOpenGL("false");
 							}
 							else
 							{
@@ -102,7 +102,7 @@ namespace VisionWindow
 						}
 					}
 					//Deactivated OpenGL/Alternative visualization of Scene3D:
-					if ((int)(new HTuple(((ExpGetGlobalVar_gUsesOpenGL()).TupleEqual((HTuple)"false")
+					if ((int)(new HTuple(((ExpGetGlobalVar_gUsesOpenGL()).TupleEqual("false")
 						))) != 0)
 					{
 						ho_ModelContours.Dispose();
@@ -123,12 +123,8 @@ namespace VisionWindow
 						{
 							using (new HDevDisposeHelper())
 							{
-								{
-									HTuple ExpTmpLocalVar_Scene3D = hv_Scene3D;
-									HTuple ExpTmpLocalVar_SceneInstanceIndex = hv_SceneInstanceIndex;
-									HOperatorSet.SetScene3dInstanceParam(ExpTmpLocalVar_Scene3D, ExpTmpLocalVar_SceneInstanceIndex,
-												"alpha", hv_AlphaOrig.TupleSelect(hv_SceneInstanceIndex));
-								}
+								HOperatorSet.SetScene3dInstanceParam(hv_Scene3D, hv_SceneInstanceIndex,
+									"alpha", hv_AlphaOrig.TupleSelect(hv_SceneInstanceIndex));
 							}
 						}
 						else
@@ -142,7 +138,7 @@ namespace VisionWindow
 					try
 					{
 						//.. throw an exception to do the visualization without OpenGL
-						if ((int)(new HTuple(((ExpGetGlobalVar_gUsesOpenGL()).TupleEqual((HTuple)"false")
+						if ((int)(new HTuple(((ExpGetGlobalVar_gUsesOpenGL()).TupleEqual("false")
 							))) != 0)
 						{
 							// An empty exception is thrown on purpose when OpenGL is off, so the
@@ -282,21 +278,15 @@ namespace VisionWindow
 									{
 										HTuple ExpTmpOutVar_0;
 										HOperatorSet.TupleAdd(hv_LabelHeights, hv_LineHeight, out ExpTmpOutVar_0);
-										{
-											HTuple ExpTmpLocalVar_LabelHeights = ExpTmpOutVar_0;
-											hv_LabelHeights.Dispose();
-											hv_LabelHeights = ExpTmpLocalVar_LabelHeights;
-										}
+										hv_LabelHeights.Dispose();
+										hv_LabelHeights = ExpTmpOutVar_0;
 									}
 									using (new HDevDisposeHelper())
 									{
 										HTuple ExpTmpOutVar_0;
 										HOperatorSet.TupleMax2(hv_LabelWidths, hv_LineWidth, out ExpTmpOutVar_0);
-										{
-											HTuple ExpTmpLocalVar_LabelWidths = ExpTmpOutVar_0;
-											hv_LabelWidths.Dispose();
-											hv_LabelWidths = ExpTmpLocalVar_LabelWidths;
-										}
+										hv_LabelWidths.Dispose();
+										hv_LabelWidths = ExpTmpOutVar_0;
 									}
 								}
 								using (new HDevDisposeHelper())
@@ -340,7 +330,7 @@ namespace VisionWindow
 					if ((int)(new HTuple(((hv_RotationCenter_COPY_INP_TMP.TupleSelect(2))).TupleLess(
 						1e-10))) != 0)
 					{
-						if ((object)(hv_RotationCenter_COPY_INP_TMP) == null)
+						if (hv_RotationCenter_COPY_INP_TMP == null)
 							hv_RotationCenter_COPY_INP_TMP = new HTuple();
 						// A Z at or below 1e-10 is raised to 1e-10 before projecting, so the point
 						// lies just in front of the camera plane; a copy of the input is changed,

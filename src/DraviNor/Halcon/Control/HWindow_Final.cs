@@ -664,9 +664,8 @@ namespace DraviNor.Halcon.Control
             {
                 HXLDCont cross = new HXLDCont();
                 // The centre row keeps its half (481 rows give 240.5), but the column is halved as
-                // an int before the cast (641 columns give 320). The arm length is half the image
-                // height.
-                cross.GenCrossContourXld(this.hv_imageHeight / 2d, (double)(this.hv_imageWidth / 2), this.hv_imageHeight / 2d, 0);
+                // an int (641 columns give 320). The arm length is half the image height.
+                cross.GenCrossContourXld(this.hv_imageHeight / 2d, this.hv_imageWidth / 2, this.hv_imageHeight / 2d, 0);
                 viewWindow.displayHobject(cross);
                 ShowCross_strip.Text = "隐藏十字线";
             }
@@ -684,7 +683,7 @@ namespace DraviNor.Halcon.Control
             if (this.ShowCross_strip.Checked)
             {
                 HXLDCont cross = new HXLDCont();
-                cross.GenCrossContourXld(this.hv_imageHeight / 2d, (double)(this.hv_imageWidth / 2), this.hv_imageHeight / 2d, 0);
+                cross.GenCrossContourXld(this.hv_imageHeight / 2d, this.hv_imageWidth / 2, this.hv_imageHeight / 2d, 0);
                 viewWindow.displayHobject(cross);
                 ShowCross_strip.Text = "隐藏十字线";
             }
