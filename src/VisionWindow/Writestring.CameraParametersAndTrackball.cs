@@ -15,7 +15,7 @@ namespace VisionWindow
             HTuple hv_I = new HTuple();
             HTuple hv_ParamNameCurr = new HTuple();
             HTuple hv_Index = new HTuple();
-            HTuple hv_CPNames = new HTuple(), hv_CPIndices = new HTuple();
+            HTuple hv_CameraType = new HTuple(), hv_ParamNames = new HTuple();
             HTuple hv_IsTelecentric = new HTuple();
             // Initialize local and output iconic variables 
             hv_CameraParamOut = new HTuple();
@@ -40,10 +40,9 @@ namespace VisionWindow
                     throw new HalconException("Different number of values in ParamName and ParamValue");
                 }
                 //
-                //Get valid camera parameter names: hv_CPNames receives the camera type and
-                //hv_CPIndices the parameter names in tuple order.
-                hv_CPIndices.Dispose(); hv_CPNames.Dispose();
-                get_cam_par_names(hv_CameraParamIn, out hv_CPNames, out hv_CPIndices);
+                //Get the camera type and the valid camera parameter names, in tuple order.
+                hv_ParamNames.Dispose(); hv_CameraType.Dispose();
+                get_cam_par_names(hv_CameraParamIn, out hv_CameraType, out hv_ParamNames);
                 //
                 //Replace parameters.
                 hv_CameraParamOut.Dispose();
@@ -57,7 +56,7 @@ namespace VisionWindow
                     hv_ParamNameCurr = hv_ParamName.TupleSelect(
                         hv_I);
                     hv_Index.Dispose();
-                    hv_Index = hv_CPIndices.TupleFind(
+                    hv_Index = hv_ParamNames.TupleFind(
                         hv_ParamNameCurr);
                     // TupleFind yields -1 when the name is not among the valid parameters of this
                     // camera model.
@@ -83,8 +82,8 @@ namespace VisionWindow
                         // A name containing "telecentric" marks a telecentric lens, but
                         // "image_side_telecentric" also contains that substring and is excluded,
                         // since it is handled like a non-telecentric lens here.
-                        hv_IsTelecentric = (new HTuple(((hv_CPNames.TupleStrstr(
-                            "telecentric"))).TupleNotEqual(-1))).TupleAnd(new HTuple(((hv_CPNames.TupleStrstr(
+                        hv_IsTelecentric = (new HTuple(((hv_CameraType.TupleStrstr(
+                            "telecentric"))).TupleNotEqual(-1))).TupleAnd(new HTuple(((hv_CameraType.TupleStrstr(
                             "image_side_telecentric"))).TupleEqual(-1)));
                         // IsTelecentric depends only on the camera model, so setting "focus" on a
                         // telecentric camera throws whatever the value.
@@ -105,8 +104,8 @@ namespace VisionWindow
                 hv_I.Dispose();
                 hv_ParamNameCurr.Dispose();
                 hv_Index.Dispose();
-                hv_CPNames.Dispose();
-                hv_CPIndices.Dispose();
+                hv_CameraType.Dispose();
+                hv_ParamNames.Dispose();
                 hv_IsTelecentric.Dispose();
 
                 return;
@@ -116,8 +115,8 @@ namespace VisionWindow
                 hv_I.Dispose();
                 hv_ParamNameCurr.Dispose();
                 hv_Index.Dispose();
-                hv_CPNames.Dispose();
-                hv_CPIndices.Dispose();
+                hv_CameraType.Dispose();
+                hv_ParamNames.Dispose();
                 hv_IsTelecentric.Dispose();
 
                 // All locals are disposed before rethrowing so HALCON handles are not leaked on

@@ -491,8 +491,8 @@ namespace VisionWindow
 
 
 
-			HTuple hv_CamParamName = new HTuple(), hv_CamParamNameGen = new HTuple();
-			HTuple hv_Indices = new HTuple(), hv_I = new HTuple();
+			HTuple hv_CamParamName = new HTuple(), hv_CameraType = new HTuple();
+			HTuple hv_I = new HTuple(), hv_ParamNameCurr = new HTuple();
 			HTuple hv_IndicesOfName = new HTuple();
 			// Initialize local and output iconic variables 
 			hv_ParamValue = new HTuple();
@@ -511,29 +511,29 @@ namespace VisionWindow
 				//
 				//Obtain the names of the parameters in the tuple CameraParam
 				//and select the required values.
-				hv_CamParamName.Dispose(); hv_CamParamNameGen.Dispose();
-				get_cam_par_names(hv_CameraParam, out hv_CamParamNameGen, out hv_CamParamName);
+				hv_CamParamName.Dispose(); hv_CameraType.Dispose();
+				get_cam_par_names(hv_CameraParam, out hv_CameraType, out hv_CamParamName);
 				//
 				hv_ParamValue.Dispose();
 				hv_ParamValue = new HTuple();
 				//Loop over the parameters to be returned.
 				HTuple end_val16 = (new HTuple(hv_ParamName.TupleLength())) - 1;
 				HTuple step_val16 = 1;
-				for (hv_Indices = 0; hv_Indices.Continue(end_val16, step_val16); hv_Indices = hv_Indices.TupleAdd(step_val16))
+				for (hv_I = 0; hv_I.Continue(end_val16, step_val16); hv_I = hv_I.TupleAdd(step_val16))
 				{
-					hv_I.Dispose();
+					hv_ParamNameCurr.Dispose();
 					using (new HDevDisposeHelper())
 					{
-						hv_I = hv_ParamName.TupleSelect(hv_Indices);
+						hv_ParamNameCurr = hv_ParamName.TupleSelect(hv_I);
 					}
 					//'camera_type' is not one of the parameter names
 					//and has to be treated separately.
-					if ((int)(new HTuple(hv_I.TupleEqual("camera_type"))) != 0)
+					if ((int)(new HTuple(hv_ParamNameCurr.TupleEqual("camera_type"))) != 0)
 					{
 						using (new HDevDisposeHelper())
 						{
 							{
-								HTuple ExpTmpLocalVar_ParamValue = hv_ParamValue.TupleConcat(hv_CamParamNameGen);
+								HTuple ExpTmpLocalVar_ParamValue = hv_ParamValue.TupleConcat(hv_CameraType);
 								hv_ParamValue.Dispose();
 								hv_ParamValue = ExpTmpLocalVar_ParamValue;
 							}
@@ -544,7 +544,7 @@ namespace VisionWindow
 						hv_IndicesOfName.Dispose();
 						using (new HDevDisposeHelper())
 						{
-							hv_IndicesOfName = hv_CamParamName.TupleFind(hv_I);
+							hv_IndicesOfName = hv_CamParamName.TupleFind(hv_ParamNameCurr);
 						}
 						//Obtain value of given camera parameter.
 						if ((int)(new HTuple(hv_IndicesOfName.TupleNotEqual(-1))) != 0)
@@ -564,14 +564,14 @@ namespace VisionWindow
 						}
 						else
 						{
-							throw new HalconException("Unknown camera parameter " + hv_I);
+							throw new HalconException("Unknown camera parameter " + hv_ParamNameCurr);
 						}
 					}
 				}
 				hv_CamParamName.Dispose();
-				hv_CamParamNameGen.Dispose();
-				hv_Indices.Dispose();
+				hv_CameraType.Dispose();
 				hv_I.Dispose();
+				hv_ParamNameCurr.Dispose();
 				hv_IndicesOfName.Dispose();
 
 				return;
@@ -579,9 +579,9 @@ namespace VisionWindow
 			catch (HalconException HDevExpDefaultException1)
 			{
 				hv_CamParamName.Dispose();
-				hv_CamParamNameGen.Dispose();
-				hv_Indices.Dispose();
+				hv_CameraType.Dispose();
 				hv_I.Dispose();
+				hv_ParamNameCurr.Dispose();
 				hv_IndicesOfName.Dispose();
 
 				throw HDevExpDefaultException1;
