@@ -25,11 +25,11 @@ namespace VisionWindow
 			HTuple hv_Exception = new HTuple(), hv_RotationCenter_COPY_INP_TMP = hv_RotationCenter.Clone();
 			HTuple hv_I = new HTuple();
 			HTuple hv_GenParamNameWithColor = new HTuple(), hv_GenParamValueWithColor = new HTuple();
-			HTuple hv_CenterOfMass = new HTuple();
-			HTuple hv_Hommat3d = new HTuple(), hv_CenterOfMassTransformed = new HTuple();
+			HTuple hv_Pose = new HTuple();
+			HTuple hv_Hommat3d = new HTuple(), hv_Center = new HTuple();
 			HTuple hv_X = new HTuple(), hv_Y = new HTuple(), hv_Z = new HTuple();
 			HTuple hv_Row = new HTuple(), hv_Column = new HTuple();
-			HTuple hv_LabelsRows = new HTuple(), hv_LabelWidths = new HTuple();
+			HTuple hv_Label = new HTuple(), hv_LabelWidths = new HTuple();
 			HTuple hv_LabelHeights = new HTuple(), hv_Kth = new HTuple();
 			HTuple hv_LabelLines = new HTuple(), hv_Ascent = new HTuple();
 			HTuple hv_Descent = new HTuple(), hv_LineWidth = new HTuple();
@@ -212,48 +212,48 @@ namespace VisionWindow
 					HTuple step_val89 = 1;
 					for (hv_I = 0; hv_I.Continue(end_val89, step_val89); hv_I = hv_I.TupleAdd(step_val89))
 					{
-						hv_CenterOfMass.Dispose();
+						hv_Pose.Dispose();
 						using (new HDevDisposeHelper())
 						{
-							hv_CenterOfMass = hv_Poses.TupleSelectRange(hv_I * 7, (hv_I * 7) + 6);
+							hv_Pose = hv_Poses.TupleSelectRange(hv_I * 7, (hv_I * 7) + 6);
 						}
 						hv_Hommat3d.Dispose();
-						HOperatorSet.PoseToHomMat3d(hv_CenterOfMass, out hv_Hommat3d);
+						HOperatorSet.PoseToHomMat3d(hv_Pose, out hv_Hommat3d);
 						hv_X.Dispose(); hv_Y.Dispose(); hv_Z.Dispose();
 						try
 						{
-							hv_CenterOfMassTransformed.Dispose();
+							hv_Center.Dispose();
 							using (new HDevDisposeHelper())
 							{
 								// The model center is taken in model coordinates and moved by the
 								// object's pose before it is projected into the image.
 								HOperatorSet.GetObjectModel3dParams(hv_ObjectModel3DID.TupleSelect(hv_I),
-									"center", out hv_CenterOfMassTransformed);
+									"center", out hv_Center);
 							}
 							hv_X.Dispose(); hv_Y.Dispose(); hv_Z.Dispose();
 							using (new HDevDisposeHelper())
 							{
-								HOperatorSet.AffineTransPoint3d(hv_Hommat3d, hv_CenterOfMassTransformed.TupleSelect(
-									0), hv_CenterOfMassTransformed.TupleSelect(1), hv_CenterOfMassTransformed.TupleSelect(
+								HOperatorSet.AffineTransPoint3d(hv_Hommat3d, hv_Center.TupleSelect(
+									0), hv_Center.TupleSelect(1), hv_Center.TupleSelect(
 									2), out hv_X, out hv_Y, out hv_Z);
 							}
 							hv_Row.Dispose(); hv_Column.Dispose();
 							HOperatorSet.Project3dPoint(hv_X, hv_Y, hv_Z, hv_CamParam, out hv_Row,
 								out hv_Column);
 							//
-							hv_LabelsRows.Dispose();
+							hv_Label.Dispose();
 							using (new HDevDisposeHelper())
 							{
-								hv_LabelsRows = hv_Labels.TupleSelect(hv_I);
+								hv_Label = hv_Labels.TupleSelect(hv_I);
 							}
 							// An empty string in Labels leaves that object without a label.
-							if ((int)(new HTuple(hv_LabelsRows.TupleNotEqual(""))) != 0)
+							if ((int)(new HTuple(hv_Label.TupleNotEqual(""))) != 0)
 							{
 								hv_LabelLines.Dispose();
 								// Multi-line labels are split at "\n"; the block height is the sum
 								// of the line heights and its width the widest line, so the text
 								// can be centered on the projected point.
-								HOperatorSet.TupleSplit(hv_LabelsRows, "\n", out hv_LabelLines);
+								HOperatorSet.TupleSplit(hv_Label, "\n", out hv_LabelLines);
 								using (new HDevDisposeHelper())
 								{
 									hv_Ascent.Dispose(); hv_Descent.Dispose(); hv_LabelWidths.Dispose();
@@ -294,7 +294,7 @@ namespace VisionWindow
 									// The label is centered on the projected center, e.g. Row 200
 									// with height 40 gives top row 180, then moved by the global
 									// display offset.
-									disp_message(hv_WindowHandleBuffer, hv_LabelsRows, "window", hv_Row - (hv_LabelHeights / 2)+ExpGetGlobalVar_gDispObjOffset().TupleSelect(0), hv_Column - (hv_LabelWidths / 2)+ExpGetGlobalVar_gDispObjOffset().TupleSelect(1),
+									disp_message(hv_WindowHandleBuffer, hv_Label, "window", hv_Row - (hv_LabelHeights / 2)+ExpGetGlobalVar_gDispObjOffset().TupleSelect(0), hv_Column - (hv_LabelWidths / 2)+ExpGetGlobalVar_gDispObjOffset().TupleSelect(1),
 										new HTuple(), ExpGetGlobalVar_gLabelsDecor().TupleSelect(1));
 								}
 							}
@@ -397,15 +397,15 @@ namespace VisionWindow
 				hv_I.Dispose();
 				hv_GenParamNameWithColor.Dispose();
 				hv_GenParamValueWithColor.Dispose();
-				hv_CenterOfMass.Dispose();
+				hv_Pose.Dispose();
 				hv_Hommat3d.Dispose();
-				hv_CenterOfMassTransformed.Dispose();
+				hv_Center.Dispose();
 				hv_X.Dispose();
 				hv_Y.Dispose();
 				hv_Z.Dispose();
 				hv_Row.Dispose();
 				hv_Column.Dispose();
-				hv_LabelsRows.Dispose();
+				hv_Label.Dispose();
 				hv_LabelWidths.Dispose();
 				hv_LabelHeights.Dispose();
 				hv_Kth.Dispose();
@@ -432,15 +432,15 @@ namespace VisionWindow
 				hv_I.Dispose();
 				hv_GenParamNameWithColor.Dispose();
 				hv_GenParamValueWithColor.Dispose();
-				hv_CenterOfMass.Dispose();
+				hv_Pose.Dispose();
 				hv_Hommat3d.Dispose();
-				hv_CenterOfMassTransformed.Dispose();
+				hv_Center.Dispose();
 				hv_X.Dispose();
 				hv_Y.Dispose();
 				hv_Z.Dispose();
 				hv_Row.Dispose();
 				hv_Column.Dispose();
-				hv_LabelsRows.Dispose();
+				hv_Label.Dispose();
 				hv_LabelWidths.Dispose();
 				hv_LabelHeights.Dispose();
 				hv_Kth.Dispose();
