@@ -140,8 +140,8 @@ namespace VisionWindow
             out HTuple hv_QuatRotation)
         {
             // Local control variables 
-            HTuple hv_Px = new HTuple(), hv_Py = new HTuple();
-            HTuple hv_Nxyz = new HTuple(), hv_Plen = new HTuple();
+            HTuple hv_P1 = new HTuple(), hv_P2 = new HTuple();
+            HTuple hv_Nxyz = new HTuple(), hv_Chord = new HTuple();
             HTuple hv_Angle = new HTuple(), hv_Norm = new HTuple();
 
             // Initialize local and output iconic variables 
@@ -159,35 +159,34 @@ namespace VisionWindow
                     hv_QuatRotation[1] = 0;
                     hv_QuatRotation[2] = 0;
                     hv_QuatRotation[3] = 0;
-                    hv_Px.Dispose();
-                    hv_Py.Dispose();
+                    hv_P1.Dispose();
+                    hv_P2.Dispose();
                     hv_Nxyz.Dispose();
-                    hv_Plen.Dispose();
+                    hv_Chord.Dispose();
                     hv_Angle.Dispose();
                     hv_Norm.Dispose();
 
                     return;
                 }
                 //Project startpoint and endpoint on trackball.
-                hv_Px.Dispose();
+                hv_P1.Dispose();
                 project_point_on_trackball(hv_MX1, hv_MY1, hv_VirtualTrackball, hv_TrackballSize,
-                    out hv_Px);
-                hv_Py.Dispose();
+                    out hv_P1);
+                hv_P2.Dispose();
                 project_point_on_trackball(hv_MX2, hv_MY2, hv_VirtualTrackball, hv_TrackballSize,
-                out hv_Py);
+                out hv_P2);
 
                 //Calculate axis of rotation (normal of the plane defined by both
                 //points and M).
                 hv_Nxyz.Dispose();
                 // The cross product of the two projected points is perpendicular to both, giving
                 // the rotation axis.
-                tuple_vector_cross_product(hv_Px, hv_Py, out hv_Nxyz);
-                hv_Plen.Dispose();
+                tuple_vector_cross_product(hv_P1, hv_P2, out hv_Nxyz);
+                hv_Chord.Dispose();
                 using (HDevDisposeHelper dh = new HDevDisposeHelper())
                 {
-                    // Plen is the chord between the projected points; its length sets the rotation
-                    // angle.
-                    hv_Plen = hv_Py - hv_Px;
+                    // The chord between the projected points; its length sets the rotation angle.
+                    hv_Chord = hv_P2 - hv_P1;
                 }
 
                 //Calculate angle between both points and axis of rotation.
@@ -197,7 +196,7 @@ namespace VisionWindow
                     // Half the chord divided by the radius is the sine of half the angle between
                     // the points. For example, chord 1.0 and radius 1.0 give 0.5, asin 0.5 = 30°,
                     // so the rotation is 60° before SensFactor.
-                    hv_Angle = ((((hv_Plen * hv_Plen)).TupleSum()
+                    hv_Angle = ((((hv_Chord * hv_Chord)).TupleSum()
                             ).TupleSqrt()) / (new HTuple(2.0) * hv_TrackballSize);
                 }
                 // Clamping keeps TupleAsin within its domain [-1,1], since projected points can
@@ -245,10 +244,10 @@ namespace VisionWindow
                     HOperatorSet.AxisAngleToQuat(hv_Nxyz.TupleSelect(0), hv_Nxyz.TupleSelect(1),
                         hv_Nxyz.TupleSelect(2), hv_Angle, out hv_QuatRotation);
                 }
-                hv_Px.Dispose();
-                hv_Py.Dispose();
+                hv_P1.Dispose();
+                hv_P2.Dispose();
                 hv_Nxyz.Dispose();
-                hv_Plen.Dispose();
+                hv_Chord.Dispose();
                 hv_Angle.Dispose();
                 hv_Norm.Dispose();
 
@@ -256,10 +255,10 @@ namespace VisionWindow
             }
             catch (HalconException HDevExpDefaultException)
             {
-                hv_Px.Dispose();
-                hv_Py.Dispose();
+                hv_P1.Dispose();
+                hv_P2.Dispose();
                 hv_Nxyz.Dispose();
-                hv_Plen.Dispose();
+                hv_Chord.Dispose();
                 hv_Angle.Dispose();
                 hv_Norm.Dispose();
 
