@@ -1545,7 +1545,7 @@ namespace DraviNor.Halcon.Control
                             {
                                 if (b_3Dview == true)
                                 {
-                                    this.hv_window.UpdateWindowPose(hv_lastRow, hv_lastCol, mouseColumn, mouseRow, "rotate");
+                                    this.hv_window.UpdateWindowPose(hv_lastCol, hv_lastRow, mouseColumn, mouseRow, "rotate");
                                     this.hv_window.DispObj(this.ImgView);
                                 }
                                 else if ((b_3Dview == false) && (b_leftButton == true))
@@ -1588,7 +1588,7 @@ namespace DraviNor.Halcon.Control
                                 //0x8 CONTROL键
                                 if (b_3Dview == true)
                                 {
-                                    this.hv_window.UpdateWindowPose(hv_lastRow, hv_lastCol, mouseColumn, mouseRow, "scale");
+                                    this.hv_window.UpdateWindowPose(hv_lastCol, hv_lastRow, mouseColumn, mouseRow, "scale");
                                     this.hv_window.DispImage(this.ImgView);
                                 }
                                 break;
@@ -1600,17 +1600,16 @@ namespace DraviNor.Halcon.Control
                                 if (b_3Dview == true)
                                 {
                                     //0x10 SHIFT键
-                                    this.hv_window.UpdateWindowPose(hv_lastRow, hv_lastCol, mouseColumn, mouseRow, "move");
+                                    this.hv_window.UpdateWindowPose(hv_lastCol, hv_lastRow, mouseColumn, mouseRow, "move");
                                     this.hv_window.DispImage(this.ImgView);
                                 }
                                 break;
                             }
                             #endregion
                     }
-                    // hv_lastRow stores the column and hv_lastCol the row. This is the same order
-                    // in which UpdateWindowPose receives the current position, so the next pose
-                    // update gets a matching pair.
-                    hv_lastCol = mouseRow; hv_lastRow = mouseColumn;
+                    // UpdateWindowPose receives column before row, for the last position as for
+                    // the current one, so the next pose update gets a matching pair.
+                    hv_lastRow = mouseRow; hv_lastCol = mouseColumn;
                 }
                 catch
                 {
