@@ -79,7 +79,7 @@ namespace VisionWindow
                         //Check focus value: for telecentric lenses it cannot be
                         //changed; for non-telecentric lenses it must not be 0.
                         hv_IsTelecentric.Dispose();
-                        // A name containing "telecentric" marks a telecentric lens, but
+                        // A camera type containing "telecentric" marks a telecentric lens, but
                         // "image_side_telecentric" also contains that substring and is excluded,
                         // since it is handled like a non-telecentric lens here.
                         hv_IsTelecentric = (new HTuple(((hv_CameraType.TupleStrstr(
